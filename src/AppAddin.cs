@@ -1,16 +1,8 @@
 using System;
-using Bentley.MicroStation.AddIn.UserControls;
-using Bentley.MicroStation.InteropServices;
-using Bentley.MicroStation.Windowing;
-using Bentley.Windowing;
 using Bentley.MstnPlatformNET;
 using Bentley.Interop.MicroStationDGN;
-using Bentley.ICommandLine;
-using Bentley.MicroStation.InteropServices.CommandRecorder;
-using Bentley.MicroStation.Internal;
 using Bentley.DgnPlatformNET;
 using Bentley.GeometryNET;
-using Bentley.GeometryNET.Structs;
 
 
 namespace PlaceBubbleNote

@@ -1,5 +1,4 @@
 using Bentley.MstnPlatformNET;
-using Bentley.I18N;
 
 namespace PlaceBubbleNote
 	{

@@ -1,10 +1,8 @@
 using Bentley.DgnPlatformNET;
 using Bentley.MstnPlatformNET;
 using Bentley.DgnPlatformNET.Elements;
-using Bentley.UI.Mstn;
 using Bentley.GeometryNET;
 using Bentley.MstnPlatformNET.InteropServices;
-using Bentley.GeometryNET.Structs;
 
 namespace PlaceBubbleNote
 	{

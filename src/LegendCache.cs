@@ -6,7 +6,6 @@ using System.Linq;
 using System.Collections;
 
 using Bentley.Interop.MicroStationDGN;
-using Bentley.MicroStation;
 using Bentley.DgnPlatformNET;
 using Bentley.MstnPlatformNET;
 

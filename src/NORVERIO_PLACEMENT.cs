@@ -1,6 +1,5 @@
 using System.Windows.Forms;
 using Bentley.Interop.MicroStationDGN;
-using Bentley.MicroStation;
 using System.Data;
 
 namespace PlaceBubbleNote

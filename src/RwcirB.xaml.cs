@@ -5,7 +5,6 @@ using System.Windows.Documents;
 using System.Windows.Input;
 using PlaceBubbleNote;
 using Bentley.MstnPlatformNET.WPF;
-using Bentley.Windows;
 using PlaceBubbleNote.Properties;
 using Bentley.DgnPlatformNET;
 using Bentley.MstnPlatformNET;

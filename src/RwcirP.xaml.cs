@@ -4,7 +4,6 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using PlaceBubbleNote;
 using Bentley.MstnPlatformNET.WPF;
-using Bentley.Windows;
 using PlaceBubbleNote.Properties;
 using Bentley.DgnPlatformNET;
 using Bentley.MstnPlatformNET;

@@ -10,9 +10,7 @@ namespace PlaceBubbleNote
     using System.Linq;
 
     using Bentley.MstnPlatformNET;
-    using Bentley.MstnPlatformNET.Forms;
     using Bentley.MstnPlatformNET.WPF;
-    using Bentley.MstnPlatformNET.WPF.Controls;
     /// <summary>
     /// Interaction logic for Signals.xaml
     /// </summary>

@@ -6,7 +6,6 @@ using System.Xml.Serialization;
 using System.IO;
 using System.Data;
 using System.Windows.Interop;
-using Bentley.MicroStation.WPF;
 using Bentley.MstnPlatformNET.WPF;
 using System.Diagnostics;
 using System.Windows.Controls.Primitives;

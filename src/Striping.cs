@@ -8,8 +8,6 @@ using System.Windows.Controls;
 using Microsoft.Win32;
 using Bentley.GeometryNET;
 using Bentley.MstnPlatformNET.WPF;
-using ustation.Enumerators;
-using MicroStationDGN;
 using Bentley.MstnPlatformNET;
 using PlaceBubbleNote.Properties;
 using System.Diagnostics;

@@ -1,5 +1,4 @@
 using Bentley.DgnPlatformNET;
-using PlaceBubbleNote.DictionaryBubble;
 using System;
 using System.Collections;
 using System.IO;

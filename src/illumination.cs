@@ -7,7 +7,6 @@ using System.IO;
 using System.Data;
 using System.Data.SqlClient;
 using Bentley.MstnPlatformNET.WPF;
-using Bentley.MicroStation.WPF;
 using System.Diagnostics;
 
 namespace PlaceBubbleNote
