@@ -364,7 +364,7 @@ namespace PlaceBubbleNote
                 // rejoined with ": " so the NOTE filter matches the stored text exactly.
                 if (words.Length > 2)
                 {
-                    noteTypeFilter = discFilter + " And " + this.noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + words[1].Replace("'", "''") + ": " + words[2].Replace("'", "''") + ": " + words[3].Replace("'", "''") + "'";
+                    noteTypeFilter = discFilter + " And " + this.noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + string.Join(": ", words, 1, words.Length - 1).Replace("'", "''") + "'";
                 }
                 else
                 {
@@ -447,7 +447,7 @@ namespace PlaceBubbleNote
                         // Multi-line notes are stored joined by " | " in the NOTE column; they are
                         // turned back into newlines here for placement, matching how LoadNotes
                         // built them.
-                        bubblenoteInfo7.Note_text = words[1].Replace(" | ", "\n") + ": " + words[2].Replace(" | ", "\n") + ": " + words[3].Replace(" | ", "\n");
+                        bubblenoteInfo7.Note_text = string.Join(": ", words, 1, words.Length - 1).Replace(" | ", "\n");
                     }
                     else
                     {

@@ -525,6 +525,7 @@ namespace PlaceBubbleNote
                 System.Windows.Forms.MessageBox.Show(@"Error Attaching Cell Library " + cellibrary + " : \n" + ex.Message, "Error", System.Windows.Forms.MessageBoxButtons.OK, System.Windows.Forms.MessageBoxIcon.Error);
                 ExitTool();
                 GlobalSettings.CloseAllBubbleToolWindows();
+                return;
             }
             
 
