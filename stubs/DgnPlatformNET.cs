@@ -171,10 +171,11 @@ namespace Bentley.DgnPlatformNET
         }
     }
 
+    /// <summary>A data point or reset that the host hands to the active tool.</summary>
     public class DgnButtonEvent
     {
-        public DPoint3d Point { get; set; }
-        public Viewport Viewport { get; set; }
+        public DPoint3d Point { get; internal set; }
+        public Viewport Viewport { get; internal set; }
     }
 
     public class HitPath
