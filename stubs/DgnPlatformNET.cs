@@ -109,8 +109,6 @@ namespace Bentley.DgnPlatformNET
 
     public class DgnTextStyle
     {
-        internal readonly Dictionary<TextStyleProperty, double> Properties = new Dictionary<TextStyleProperty, double>();
-
         public string Name { get; internal set; }
 
         /// <summary>Copies the style into the file, replacing one of the same name.</summary>
@@ -121,9 +119,9 @@ namespace Bentley.DgnPlatformNET
             return StatusInt.Success;
         }
 
+        /// <summary>Style properties only show in drawn text, which the stand-in host does not draw.</summary>
         public StatusInt SetProperty(TextStyleProperty property, double value)
         {
-            Properties[property] = value;
             return StatusInt.Success;
         }
     }
@@ -209,38 +207,19 @@ namespace Bentley.DgnPlatformNET
         }
     }
 
-    /// <summary>Collects symbology and writes it onto an element.</summary>
+    /// <summary>
+    /// Sets an element's symbology. Symbology only shows in drawing, which the stand-in host does
+    /// not do, so it is accepted and not kept.
+    /// </summary>
     public class ElementPropertiesSetter
     {
-        private uint? color, weight;
-        private int? lineStyle, displayPriority;
-
-        public void SetColor(uint color)
-        {
-            this.color = color;
-        }
-
-        public void SetLinestyle(int styleId, object styleParams)
-        {
-            lineStyle = styleId;
-        }
-
-        public void SetWeight(uint weight)
-        {
-            this.weight = weight;
-        }
-
-        public void SetDisplayPriority(int priority)
-        {
-            displayPriority = priority;
-        }
+        public void SetColor(uint color) { }
+        public void SetLinestyle(int styleId, object styleParams) { }
+        public void SetWeight(uint weight) { }
+        public void SetDisplayPriority(int priority) { }
 
         public bool Apply(Element element)
         {
-            element.Color = color ?? element.Color;
-            element.Weight = weight ?? element.Weight;
-            element.LineStyle = lineStyle ?? element.LineStyle;
-            element.DisplayPriority = displayPriority ?? element.DisplayPriority;
             return true;
         }
     }

@@ -2,7 +2,6 @@
 // assembly where MicroStation is not installed. Only the types and members that PlaceBubbleNote
 // calls are here.
 using System;
-using System.Collections.Generic;
 using Bentley.GeometryNET;
 
 namespace Bentley.DgnPlatformNET.Elements
@@ -19,10 +18,6 @@ namespace Bentley.DgnPlatformNET.Elements
         }
 
         internal DPoint3d[] Points { get; }
-        internal uint Color { get; set; }
-        internal uint Weight { get; set; }
-        internal int LineStyle { get; set; }
-        internal int DisplayPriority { get; set; }
 
         public abstract MSElementType ElementType { get; }
 
