@@ -24,17 +24,17 @@ namespace KeyinHost
             XDocument table;
             using (var stream = addin.GetManifestResourceStream("commands.xml"))
                 table = XDocument.Load(stream);
-            XElement handler = table.Descendants(Ns + "KeyinHandler")
-                .Select(h => new { Handler = h, Words = ((string)h.Attribute("Keyin")).Split(' ') })
+            var keyin = table.Descendants(Ns + "KeyinHandler")
+                .Select(h => new { Function = (string)h.Attribute("Function"), Words = ((string)h.Attribute("Keyin")).Split(' ') })
                 .Where(h => h.Words.Length <= typed.Length && h.Words.Select((w, i) => string.Equals(w, typed[i], StringComparison.OrdinalIgnoreCase)).All(x => x))
-                .OrderByDescending(h => h.Words.Length).Select(h => h.Handler).FirstOrDefault();
-            if (handler == null)
+                .OrderByDescending(h => h.Words.Length).FirstOrDefault();
+            if (keyin == null)
             {
                 Console.Error.WriteLine("Unknown command: " + string.Join(" ", typed));
                 return 1;
             }
-            string unparsed = string.Join(" ", typed.Skip(((string)handler.Attribute("Keyin")).Split(' ').Length));
-            string function = (string)handler.Attribute("Function");
+            string unparsed = string.Join(" ", typed.Skip(keyin.Words.Length));
+            string function = keyin.Function;
 
             try
             {
