@@ -29,10 +29,12 @@ namespace PlaceBubbleNote
             if(System.IO.File.Exists(fullFileName))
             {
                 XmlSerializer serializer = new XmlSerializer(typeof(NORVERIO_DEF));
-                TextReader reader = new StreamReader(fullFileName);
-                object obj = serializer.Deserialize(reader);
-                NORVERIOXmlData = (NORVERIO_DEF)obj;
-                reader.Close();
+                using (TextReader reader = new StreamReader(fullFileName))
+                {
+                    object obj = serializer.Deserialize(reader);
+                    NORVERIOXmlData = (NORVERIO_DEF)obj;
+                    reader.Close();
+                }
                 // Every successful read appends to ODOTDEFLIST. ValidateXML then checks each
                 // loaded definition, not only the latest one.
                 ODOTDEFLIST.Add(NORVERIOXmlData);
@@ -69,10 +71,12 @@ namespace PlaceBubbleNote
                         return false;
                     }
                     XmlSerializer serializer = new XmlSerializer(typeof(NORVERIO_DEF));
-                    TextReader reader = new StreamReader(fullFileName);
-                    object obj = serializer.Deserialize(reader);
-                    NORVERIOXmlData = (NORVERIO_DEF)obj;
-                    reader.Close();
+                    using (TextReader reader = new StreamReader(fullFileName))
+                    {
+                        object obj = serializer.Deserialize(reader);
+                        NORVERIOXmlData = (NORVERIO_DEF)obj;
+                        reader.Close();
+                    }
                     ODOTDEFLIST.Add(NORVERIOXmlData);
                     return true;
                 }
@@ -326,7 +330,7 @@ namespace PlaceBubbleNote
                         // Runs only on the path that writes the report. An early return for a cell
                         // library error skips it.
                         ODOTDEFLIST.Clear();
-                        ODOTDEFLIST = null;//Memory release for the next time
+                        ODOTDEFLIST = new List<NORVERIO_DEF>();//Memory release for the next time
                     }
                 }
                 else
@@ -358,7 +362,9 @@ namespace PlaceBubbleNote
             schema.Add("", xsdFullName);
             // A malformed XML file throws here, before schema validation, and the exception is not
             // caught in this method.
-            XDocument doc = XDocument.Load(XmlReader.Create(xmlFullName));
+            XDocument doc;
+            using (XmlReader xmlReader = XmlReader.Create(xmlFullName))
+                doc = XDocument.Load(xmlReader);
             // A lambda is used because a ref parameter cannot be captured directly. The handler
             // writes through to retFlag.
             ValidationEventHandler eventHandler = (sender, e) => NORVERIOValidationEvent(sender, e, ref retFlag);
@@ -368,10 +374,9 @@ namespace PlaceBubbleNote
 
         private void NORVERIOValidationEvent(object sender, ValidationEventArgs e,ref bool retFlag)
         {
-            XmlSeverityType type = XmlSeverityType.Warning;
-            // TryParse on the literal "Error" always gives XmlSeverityType.Error, so every
-            // validation event, warnings included, shows a message and fails the check.
-            if (Enum.TryParse("Error", out type) && type == XmlSeverityType.Error)
+            XmlSeverityType type = e.Severity;
+            // Only errors show a message and fail the check; warnings pass.
+            if (type == XmlSeverityType.Error)
             {
                 MessageBox.Show("Schema Validation Error: " + e.Message);
                 retFlag = false;
