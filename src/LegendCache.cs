@@ -95,103 +95,112 @@ namespace PlaceBubbleNote
                     NORVERIO_PLACEMENT.Create_CALLOUT_TabColumns();
                     NORVERIO_PLACEMENT.Create_DISC_NTYPE_TabColumns();
 
-                    if (discName == "ALL")
+                    try
                     {
-                        Def_Par_Xml_Processor defParProcessor = new Def_Par_Xml_Processor();
-
-                        // Hashtable enumeration order is not defined, so the order in which the
-                        // disciplines are read is not fixed either.
-                        foreach (DictionaryEntry entry in htDisciplineXML)
+                        if (discName == "ALL")
                         {
-                            // SIGNING and FDPLANS are left out of the "ALL" legend, even though
-                            // they still appear in both tables.
-                            if (entry.Key.ToString() == "SIGNING" || entry.Key.ToString() == "FDPLANS")
-                                continue;
+                            Def_Par_Xml_Processor defParProcessor = new Def_Par_Xml_Processor();
 
-                            // The assignment is intended. discXMLPass holds the result of the last
-                            // file read in this loop, and that result alone gates placement below.
-                            if (discXMLPass = defParProcessor.ReadXML(entry.Value.ToString()))
+                            // Hashtable enumeration order is not defined, so the order in which the
+                            // disciplines are read is not fixed either.
+                            foreach (DictionaryEntry entry in htDisciplineXML)
                             {
-                                defParProcessor.ReadNoteData();
+                                // SIGNING and FDPLANS are left out of the "ALL" legend, even though
+                                // they still appear in both tables.
+                                if (entry.Key.ToString() == "SIGNING" || entry.Key.ToString() == "FDPLANS")
+                                    continue;
+
+                                // A file that fails to read fails the whole run, whichever file is
+                                // read after it, and nothing is placed.
+                                if (defParProcessor.ReadXML(entry.Value.ToString()))
+                                {
+                                    defParProcessor.ReadNoteData();
+                                }
+                                else
+                                {
+                                    discXMLPass = false;
+                                }
+                            }
+
+                            if (discXMLPass)
+                            {
+                                foreach (String dName in defParProcessor.GetDistinctDiscipline())
+                                {
+                                    Boolean firstDiscCell = true;
+                                    // placedNotes is cleared for each discipline but is never filled
+                                    // in this class.
+                                    placedNotes.Clear();
+
+                                    foreach (DataRow noteRow in defParProcessor.GetNoteRecords(dName))
+                                    {
+                                        String bubbleCode = noteRow["BUBBLE_CODE"].ToString();
+
+                                        DataRow bubbleRow = defParProcessor.GetBubbleRecord(dName, bubbleCode);
+
+                                        // dName is upper-cased before the lookup, so a discipline name
+                                        // in mixed case still finds its cell library. A name with no
+                                        // entry makes the indexer return null, and ToString then
+                                        // throws.
+                                        discXMLPass &= PlaceCellWithLegend(noteRow, bubbleRow, htDisciplineCL[dName.ToUpper()].ToString(), ref firstDiscCell);
+
+                                        // This stores the height of the note just placed.
+                                        // GetPlacementPoint spaces the next row from it.
+                                        lastNoteNumLines = noteRow["NOTE_LINE_COUNT"].ToString();
+                                    }
+                                }
                             }
                         }
+                        else
+                        {
+                            Def_Par_Xml_Processor defParProcessor = new Def_Par_Xml_Processor();
+
+                            if (discXMLPass = defParProcessor.ReadXML(htDisciplineXML[discName].ToString()))
+                            {
+                                defParProcessor.ReadNoteData();
+
+                                foreach (String dName in defParProcessor.GetDistinctDiscipline())
+                                {
+                                    Boolean firstDiscCell = true;
+                                    placedNotes.Clear();
+
+                                    foreach (DataRow noteRow in defParProcessor.GetNoteRecords(dName))
+                                    {
+                                        String bubbleCode = noteRow["BUBBLE_CODE"].ToString();
+
+                                        DataRow bubbleRow = defParProcessor.GetBubbleRecord(dName, bubbleCode);
+
+                                        discXMLPass &= PlaceCellWithLegend(noteRow, bubbleRow, htDisciplineCL[dName.ToUpper()].ToString(), ref firstDiscCell);
+
+                                        lastNoteNumLines = noteRow["NOTE_LINE_COUNT"].ToString();
+                                    }
+                                }
+                            }
+                        }
+
+                        AppAddin.ComApp.ShowTempMessage(MsdStatusBarArea.msdStatusBarAreaLeft, "Cache Creation Completed", null);
 
                         if (discXMLPass)
                         {
-                            foreach (String dName in defParProcessor.GetDistinctDiscipline())
-                            {
-                                Boolean firstDiscCell = true;
-                                // placedNotes is cleared for each discipline but is never filled
-                                // in this class.
-                                placedNotes.Clear();
-
-                                foreach (DataRow noteRow in defParProcessor.GetNoteRecords(dName))
-                                {
-                                    String bubbleCode = noteRow["BUBBLE_CODE"].ToString();
-
-                                    DataRow bubbleRow = defParProcessor.GetBubbleRecord(dName, bubbleCode);
-
-                                    // dName is upper-cased before the lookup, so a discipline name
-                                    // in mixed case still finds its cell library. A name with no
-                                    // entry makes the indexer return null, and ToString then
-                                    // throws.
-                                    PlaceCellWithLegend(noteRow, bubbleRow, htDisciplineCL[dName.ToUpper()].ToString(), ref firstDiscCell);
-
-                                    // This stores the height of the note just placed.
-                                    // GetPlacementPoint spaces the next row from it.
-                                    lastNoteNumLines = noteRow["NOTE_LINE_COUNT"].ToString();
-                                }
-                            }
+                            MessageBox.Show("Cache Created Successfully");
+                            // The view is fitted to show the new legend, and control returns to the
+                            // default tool.
+                            Session.Instance.Keyin("FIT VIEW EXTENDED");
+                            AppAddin.ComApp.CommandState.StartDefaultCommand();
                         }
                     }
-                    else
+                    finally
                     {
-                        Def_Par_Xml_Processor defParProcessor = new Def_Par_Xml_Processor();
-
-                        if (discXMLPass = defParProcessor.ReadXML(htDisciplineXML[discName].ToString()))
-                        {
-                            defParProcessor.ReadNoteData();
-
-                            foreach (String dName in defParProcessor.GetDistinctDiscipline())
-                            {
-                                Boolean firstDiscCell = true;
-                                placedNotes.Clear();
-
-                                foreach (DataRow noteRow in defParProcessor.GetNoteRecords(dName))
-                                {
-                                    String bubbleCode = noteRow["BUBBLE_CODE"].ToString();
-
-                                    DataRow bubbleRow = defParProcessor.GetBubbleRecord(dName, bubbleCode);
-
-                                    PlaceCellWithLegend(noteRow, bubbleRow, htDisciplineCL[dName.ToUpper()].ToString(), ref firstDiscCell);
-
-                                    lastNoteNumLines = noteRow["NOTE_LINE_COUNT"].ToString();
-                                }
-                            }
-                        }
+                        // The tables and columns are torn down so that the next run can add the same
+                        // column names again.
+                        NORVERIO_PLACEMENT.NORVERIO_DATA.Clear();
+                        NORVERIO_PLACEMENT.BBL_DATA.Clear();
+                        NORVERIO_PLACEMENT.CALLOUT_DATA.Clear();
+                        NORVERIO_PLACEMENT.DISC_NTYPE_DATA.Clear();
+                        NORVERIO_PLACEMENT.Remove_NORVERIO_TabColumns();
+                        NORVERIO_PLACEMENT.Remove_BBL_TabColumns();
+                        NORVERIO_PLACEMENT.Remove_CALLOUT_TabColumns();
+                        NORVERIO_PLACEMENT.Remove_DISC_NTYPE_TabColumns();
                     }
-
-                    AppAddin.ComApp.ShowTempMessage(MsdStatusBarArea.msdStatusBarAreaLeft, "Cache Creation Completed", null);
-
-                    if (discXMLPass)
-                    {
-                        MessageBox.Show("Cache Created Successfully");
-                        // The view is fitted to show the new legend, and control returns to the
-                        // default tool.
-                        Session.Instance.Keyin("FIT VIEW EXTENDED");
-                        AppAddin.ComApp.CommandState.StartDefaultCommand();
-                    }
-
-                    // The tables and columns are torn down so that the next run can add the same
-                    // column names again.
-                    NORVERIO_PLACEMENT.NORVERIO_DATA.Clear();
-                    NORVERIO_PLACEMENT.BBL_DATA.Clear();
-                    NORVERIO_PLACEMENT.CALLOUT_DATA.Clear();
-                    NORVERIO_PLACEMENT.DISC_NTYPE_DATA.Clear();
-                    NORVERIO_PLACEMENT.Remove_NORVERIO_TabColumns();
-                    NORVERIO_PLACEMENT.Remove_BBL_TabColumns();
-                    NORVERIO_PLACEMENT.Remove_CALLOUT_TabColumns();
-                    NORVERIO_PLACEMENT.Remove_DISC_NTYPE_TabColumns();
                 }
             }
             else
@@ -340,6 +349,8 @@ namespace PlaceBubbleNote
                     object arg = true;
                     ph.SetValue(ref arg);
                     ph.SelectByAccessString("AnnotationPurpose");
+                    // The cell is already in the model, so the flag is stored by rewriting it.
+                    bblCell.Rewrite();
                 }
 
                 // Only place the Bubble Legend if the Bubble Code is not HDG

@@ -40,75 +40,84 @@ namespace PlaceBubbleNote
                 NORVERIO_PLACEMENT.Create_CALLOUT_TabColumns();
                 NORVERIO_PLACEMENT.Create_DISC_NTYPE_TabColumns();
 
-                if (discName == "ALL")
+                try
                 {
-                    Def_Par_Xml_Processor obj = new Def_Par_Xml_Processor();
-                    // Hashtable order is not defined, so the files are read in no fixed sequence.
-                    foreach (DictionaryEntry de in htDisciplineXML)
+                    if (discName == "ALL")
                     {
-                        // Success is overwritten on each pass, so after the loop it reflects the
-                        // most recent file read.
-                        if (Success = obj.ReadXMLWithXSDCheck(de.Value.ToString(), ref XsdCheck))
+                        Def_Par_Xml_Processor obj = new Def_Par_Xml_Processor();
+                        // Hashtable order is not defined, so the files are read in no fixed sequence.
+                        foreach (DictionaryEntry de in htDisciplineXML)
                         {
-                            obj.ReadNoteData();
+                            // A file that fails to read fails the whole run, whichever file is
+                            // read after it.
+                            if (obj.ReadXMLWithXSDCheck(de.Value.ToString(), ref XsdCheck))
+                            {
+                                obj.ReadNoteData();
+                            }
+                            else
+                            {
+                                Success = false;
+                            }
+
+                            // The loop stops at the first file that fails the schema check, and later
+                            // files are not read.
+                            if (!XsdCheck) { break; }
+                        }
+                        if (Success)
+                        {
+                            // The cross-file check runs once, over the notes gathered from every file
+                            // that was read.
+                            Success = obj.ValidateXML("VALIDATE", discName.ToUpper(), ref FolderAccessError);
                         }
 
-                        // The loop stops at the first file that fails the schema check, and later
-                        // files are not read.
-                        if (!XsdCheck) { break; }
-                    }
-                    if (Success)
-                    {
-                        // The cross-file check runs once, over the notes gathered from every file
-                        // that was read.
-                        Success = obj.ValidateXML("VALIDATE", discName.ToUpper(), ref FolderAccessError);
-                    }
-
-                    if (!Success)
-                    {
-                        // No message appears after a schema failure or a folder access error. This
-                        // assumes the reader or validator reports those itself.
-                        if (XsdCheck && !FolderAccessError)
+                        if (!Success)
                         {
-                            MessageBox.Show("Parameter XML FIle is not valid, Check Validation Report - " + GlobalSettings.CfgVarValue_xmlvallog + "NORVERIO_XML_VALIDATION_REPORT.csv");
-                        }
-                    }
-                }
-                else
-                {
-                    Def_Par_Xml_Processor obj = new Def_Par_Xml_Processor();
-                    if (Success = obj.ReadXMLWithXSDCheck(htDisciplineXML[discName].ToString(), ref XsdCheck))
-                    {
-                        obj.ReadNoteData();
-
-                        if (!obj.ValidateXML("VALIDATE", discName.ToUpper(), ref FolderAccessError))
-                        {
-                            Success = false;
+                            // No message appears after a schema failure or a folder access error. This
+                            // assumes the reader or validator reports those itself.
                             if (XsdCheck && !FolderAccessError)
                             {
                                 MessageBox.Show("Parameter XML FIle is not valid, Check Validation Report - " + GlobalSettings.CfgVarValue_xmlvallog + "NORVERIO_XML_VALIDATION_REPORT.csv");
                             }
                         }
                     }
+                    else
+                    {
+                        Def_Par_Xml_Processor obj = new Def_Par_Xml_Processor();
+                        if (Success = obj.ReadXMLWithXSDCheck(htDisciplineXML[discName].ToString(), ref XsdCheck))
+                        {
+                            obj.ReadNoteData();
+
+                            if (!obj.ValidateXML("VALIDATE", discName.ToUpper(), ref FolderAccessError))
+                            {
+                                Success = false;
+                                if (XsdCheck && !FolderAccessError)
+                                {
+                                    MessageBox.Show("Parameter XML FIle is not valid, Check Validation Report - " + GlobalSettings.CfgVarValue_xmlvallog + "NORVERIO_XML_VALIDATION_REPORT.csv");
+                                }
+                            }
+                        }
+                    }
+                    if (Success)
+                    {
+                        // The report path is shown even on success, so the user can open the report
+                        // either way.
+                        System.Windows.Forms.MessageBox.Show("Parameter XML File is validated, Check Validation Report - " + GlobalSettings.CfgVarValue_xmlvallog + "NORVERIO_XML_VALIDATION_REPORT.csv");
+                        AppAddin.ComApp.CommandState.StartDefaultCommand();
+                    }
                 }
-                if (Success)
+                finally
                 {
-                    // The report path is shown even on success, so the user can open the report
-                    // either way.
-                    System.Windows.Forms.MessageBox.Show("Parameter XML File is validated, Check Validation Report - " + GlobalSettings.CfgVarValue_xmlvallog + "NORVERIO_XML_VALIDATION_REPORT.csv");
-                    AppAddin.ComApp.CommandState.StartDefaultCommand();
+                    // The tables are cleared and their columns removed on both outcomes, so nothing
+                    // from this run stays in memory.
+                    NORVERIO_PLACEMENT.NORVERIO_DATA.Clear();
+                    NORVERIO_PLACEMENT.BBL_DATA.Clear();
+                    NORVERIO_PLACEMENT.CALLOUT_DATA.Clear();
+                    NORVERIO_PLACEMENT.DISC_NTYPE_DATA.Clear();
+                    NORVERIO_PLACEMENT.Remove_NORVERIO_TabColumns();
+                    NORVERIO_PLACEMENT.Remove_BBL_TabColumns();
+                    NORVERIO_PLACEMENT.Remove_CALLOUT_TabColumns();
+                    NORVERIO_PLACEMENT.Remove_DISC_NTYPE_TabColumns();
                 }
-                
-                // The tables are cleared and their columns removed on both outcomes, so nothing
-                // from this run stays in memory.
-                NORVERIO_PLACEMENT.NORVERIO_DATA.Clear();
-                NORVERIO_PLACEMENT.BBL_DATA.Clear();
-                NORVERIO_PLACEMENT.CALLOUT_DATA.Clear();
-                NORVERIO_PLACEMENT.DISC_NTYPE_DATA.Clear();
-                NORVERIO_PLACEMENT.Remove_NORVERIO_TabColumns();
-                NORVERIO_PLACEMENT.Remove_BBL_TabColumns();
-                NORVERIO_PLACEMENT.Remove_CALLOUT_TabColumns();
-                NORVERIO_PLACEMENT.Remove_DISC_NTYPE_TabColumns();
             }
             else
             {
