@@ -67,7 +67,10 @@ namespace PlaceBubbleNote
                     {
                             points[0] = ev.Point;
                             AccuDraw.Origin = points[0];
-                            Placecell(points[0]);                                                     
+                            // A cell that could not be placed ends this click; Placecell has
+                            // already told the user, and exited the tool if the library failed.
+                            if (!Placecell(points[0]))
+                                return true;
 
                         // With a leader, points[0] stays as the line start. isLine makes every
                         // later dynamic frame draw a rubber-band line instead of the cell preview.
@@ -148,11 +151,18 @@ namespace PlaceBubbleNote
                         if (BubbleNoteinfo.Leader)
                         {
                             // The association lock is on only while the leader is created, so the
-                            // line can associate with a snapped element. It is switched off
-                            // straight after, and later placements are not affected.
+                            // line can associate with a snapped element. The user's setting is put
+                            // back straight after, and later placements are not affected.
+                            bool associationLock = Locks.AssociationLockEnabled;
                             Locks.AssociationLockEnabled = true;
-                            Placeline();
-                            Locks.AssociationLockEnabled = false;
+                            try
+                            {
+                                Placeline();
+                            }
+                            finally
+                            {
+                                Locks.AssociationLockEnabled = associationLock;
+                            }
                         }
 
                         AppAddin.ComApp.ShowTempMessage(MsdStatusBarArea.msdStatusBarAreaLeft, " Note Cell Placed ", null);
@@ -498,6 +508,8 @@ namespace PlaceBubbleNote
                     newvalue = true;
                     propHandler.SetValue(ref newvalue);
                     propHandler.SelectByAccessString("AnnotationPurpose"); //the purpose should be left blank
+                    // The cell is already in the model, so the flag is stored by rewriting it.
+                    newcell.Rewrite();
                 }
                              
                            
@@ -581,6 +593,7 @@ namespace PlaceBubbleNote
                     propHandler1.SetValue(ref newvalue);
                     newvalue = true;
                     propHandler1.SetValue(ref newvalue);
+                    newText.Rewrite();
                 }
                                   
 

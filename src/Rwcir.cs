@@ -131,8 +131,7 @@ namespace PlaceBubbleNote
                                     // A line string is split into its segments, and the segment
                                     // whose range holds the picked point is kept for cell
                                     // rotation. When several ranges hold the point, the last one
-                                    // wins. When none does, segmentFrmLinestrng keeps whatever
-                                    // value it had before.
+                                    // wins. When none does, the first segment is kept.
                                     var primitive = selectedLineString.GetCurveVector().GetPrimitive(0);
                                     var ptList = new List<DPoint3d>();
                                    
@@ -143,7 +142,7 @@ namespace PlaceBubbleNote
                                         selectedLine = new LineElement(GlobalSettings.GetActiveDgnModel(), null, segment);
                                         var range = new DRange3d();
                                         selectedLine.GetCurveVector().GetPrimitive(0).GetRange(out range);
-                                        if (range.Contains(points[0]))
+                                        if (range.Contains(points[0]) || segmentFrmLinestrng == null)
                                         {
                                             segmentFrmLinestrng = selectedLine;
                                            
@@ -376,7 +375,9 @@ namespace PlaceBubbleNote
                     {
                         AccuDraw.SetContext(AccuDrawFlags.SetModePolar);
                         isLineString = true;
-                        BeginDynamics();
+                        // Dynamics draw the leader from the picked line, so they wait for the pick.
+                        if (isLine)
+                            BeginDynamics();
 
                     }
                 }
@@ -470,6 +471,8 @@ namespace PlaceBubbleNote
         {
             Session.Instance.EndUndoGroup();
             GlobalSettings.toolstatus = GlobalSettings.Toolstatus.bmd_unkown;
+            // A line picked but not yet used must not keep the next instance from seeding its route.
+            BlockIncrement.LineEleFound = 0;
             base.OnCleanup();
         }
         protected override bool WantAccuSnap()
@@ -703,7 +706,8 @@ namespace PlaceBubbleNote
 
                     }
 
-                    // The annotation flag is set only after the cell has been added to the model.
+                    // The annotation flag is set after the cell has been added to the model, so the
+                    // cell is rewritten to store it.
                     AppAddin.ComApp.ActiveModelReference.AddElement(cellElement);
                     cellElement.Redraw(BmdsIf.MsdDrawingMode.Normal);
                     BmdsIf.PropertyHandler newPropertyHandler = AppAddin.ComApp.CreatePropertyHandler(cellElement);
@@ -712,6 +716,7 @@ namespace PlaceBubbleNote
                     newPropertyHandler.SetValue(ref valueAnno);
 
                     newPropertyHandler.SelectByAccessString("AnnotationPurpose");
+                    cellElement.Rewrite();
 
                     return true;
 
