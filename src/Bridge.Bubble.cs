@@ -379,9 +379,9 @@ namespace PlaceBubbleNote
 			if (placenote != null)
 			{
 				string[] noteData = null;
-				// Splits "TOP/BOTTOM: body" at ": "; noteData[1] is the body that holds the note
-				// lines and placeholders.
-				noteData = placenote.Split(new string[] { ": " }, StringSplitOptions.RemoveEmptyEntries);
+				// Splits "TOP/BOTTOM: body" at its first ": "; noteData[1] is the whole body that
+				// holds the note lines and placeholders.
+				noteData = placenote.Split(new string[] { ": " }, 2, StringSplitOptions.None);
 				// The full note text is matched exactly, with quotes doubled for the filter
 				// syntax.
 				string specificFilter = discFilter + " And " + noteTypeFilter + " And " + categoryFilter + " And " + "NOTE = " + "'" + (placenote.Replace("'", "''")) + "'";

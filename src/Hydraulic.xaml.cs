@@ -354,10 +354,9 @@ namespace PlaceBubbleNote
                     choice = choice.Replace("                 ", " : ");
                 }
                 string[] strWordString = new string[] { ": " };
-                // RemoveEmptyEntries drops the empty piece before a heading's separator, so
-                // words[0] is the code or a blank and words[1] onward is the note text. Example:
-                // "A/B: Flow: Max" splits into "A/B", "Flow" and "Max".
-                words = choice.Split(strWordString, StringSplitOptions.RemoveEmptyEntries);
+                // words[0] is the code, a blank or empty, and words[1] onward is the note text.
+                // Example: "A/B: Flow: Max" splits into "A/B", "Flow" and "Max".
+                words = choice.Split(strWordString, StringSplitOptions.None);
 
                 string noteTypeFilter = "";
                 // More than two pieces means the note text itself held ": "; the pieces are

@@ -376,10 +376,10 @@ namespace PlaceBubbleNote
             if (selnotetext != null)
             {
                 string[] split = null;
-                // Display items are built as "TOP: note" or "TOP/BOTTOM: note", so split[1] is the
-                // note text only when the code and the note contain no further ": "; a later piece
-                // of note text after another ": " would be dropped from the lookup.
-                split = selnotetext.Split(new string[] { ": " }, StringSplitOptions.RemoveEmptyEntries);
+                // Display items are built as "TOP: note" or "TOP/BOTTOM: note". Only the first ": "
+                // splits, so split[1] is the whole note text even when it holds ": " or the code
+                // is empty.
+                split = selnotetext.Split(new string[] { ": " }, 2, StringSplitOptions.None);
                 string filterexp = discFilter + " And " + noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + split[1].Replace("'", "''") + "'";
                 DataRow[] foundnotes = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(filterexp);
 

@@ -403,7 +403,8 @@ namespace PlaceBubbleNote
                 string[] notes = null;
                 // Example: "A/B: Lamp | Pole" splits into "A/B" and "Lamp | Pole"; the second part
                 // is the stored NOTE.
-                notes = note.Split(new[] { ": " }, StringSplitOptions.RemoveEmptyEntries);
+                // Only the first ": " splits, so a note holding ": " or an empty code stays whole.
+                notes = note.Split(new[] { ": " }, 2, StringSplitOptions.None);
                 var noteNew = discFilter + " And " + noteTypeFilter + " And " + categoryFilter 
                         + " And NOTE = " + "'" + notes[1].Replace("'", "''") + "'";
                 DataRow[] drRead = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(noteNew);
