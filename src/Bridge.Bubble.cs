@@ -219,10 +219,10 @@ namespace PlaceBubbleNote
 										NORVERIO["NTYPE_MENU"] = dr["NTYPE_MENU"].ToString();
 										NORVERIO["NTYPE_LEGEND"] = dr["NTYPE_LEGEND"].ToString();
 										// Entity text left in category fields is turned back into
-										// characters, except &quot;, which becomes &#34;.
-										NORVERIO["CAT_CODE"] = (category.CODE).Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-										NORVERIO["CAT_NAME"] = (category.NAME).Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-										NORVERIO["CAT_DESC"] = (category.DESCRIPTION).Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+										// characters.
+										NORVERIO["CAT_CODE"] = (category.CODE).Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+										NORVERIO["CAT_NAME"] = (category.NAME).Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+										NORVERIO["CAT_DESC"] = (category.DESCRIPTION).Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
 										NORVERIO["BUBBLE_CODE"] = notedeftype.BUBBLE_CODE;
 										NORVERIO["NOTE_PREPEND"] = notedef.PREPEND;
 										NORVERIO["NOTE_JUST"] = notedef.NOTE_JUSTIFICATION;
@@ -245,7 +245,7 @@ namespace PlaceBubbleNote
 											note = notedef.TOP_LINE + "/" + notedef.BOTTOM_LINE + ": " + note;
 
 										NORVERIO["NOTE"] = note;
-										NORVERIO["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+										NORVERIO["NOTE"] = NORVERIO["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
 										NORVERIO_PLACEMENT.NORVERIO_DATA.Rows.Add(NORVERIO);
 									}
 								}
@@ -308,7 +308,7 @@ namespace PlaceBubbleNote
 						CALLOUT_DATA["DISC_NAME"] = discipline.NAME;
 						CALLOUT_DATA["DISC_DESC"] = discipline.DESCRIPTION;
 						CALLOUT_DATA["DISC_HELPURL"] = discipline.HELP_URL;
-						CALLOUT_DATA["CALLOUT_TEXT"] = callout.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+						CALLOUT_DATA["CALLOUT_TEXT"] = callout.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
 						NORVERIO_PLACEMENT.CALLOUT_DATA.Rows.Add(CALLOUT_DATA);
 					}
 				}

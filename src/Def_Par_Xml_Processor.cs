@@ -439,11 +439,10 @@ namespace PlaceBubbleNote
                                         discntyperow["NTYPE_MENU"] = discntype["NTYPE_MENU"].ToString();
                                         discntyperow["NTYPE_LEGEND"] = discntype["NTYPE_LEGEND"].ToString();
                                         // Turns leftover entity text back into characters.
-                                        // "&quot;" becomes "&#34;" rather than a plain quote.
                                         // "&amp;" is replaced first, so "&amp;lt;" ends as "<".
-                                        discntyperow["CAT_CODE"] = cat.CODE.Replace("&amp;","&").Replace("&lt;","<").Replace("&gt;",">").Replace("&quot;","&#34;").Replace("&apos;","'");
-                                        discntyperow["CAT_NAME"] = cat.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-                                        discntyperow["CAT_DESC"] = cat.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                        discntyperow["CAT_CODE"] = cat.CODE.Replace("&amp;","&").Replace("&lt;","<").Replace("&gt;",">").Replace("&quot;", "\"").Replace("&apos;","'");
+                                        discntyperow["CAT_NAME"] = cat.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+                                        discntyperow["CAT_DESC"] = cat.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
                                         discntyperow["BUBBLE_CODE"] = notedeftype.BUBBLE_CODE;
                                         discntyperow["NOTE_PREPEND"] = notedef.PREPEND;
                                         discntyperow["NOTE_JUST"] = notedef.NOTE_JUSTIFICATION;
@@ -453,7 +452,7 @@ namespace PlaceBubbleNote
                                         // are joined with "\n".
                                         discntyperow["NOTE_LINE_COUNT"] = notedef.NOTE.Count();
                                         discntyperow["NOTE"] = string.Join("\n",notedef.NOTE);
-                                        discntyperow["NOTE"] = discntyperow["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                        discntyperow["NOTE"] = discntyperow["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
                                         NORVERIO_PLACEMENT.NORVERIO_DATA.Rows.Add(discntyperow);
                                     }
                                 }
@@ -513,7 +512,7 @@ namespace PlaceBubbleNote
                         discbblrow["DISC_NAME"] = disc.NAME;
                         discbblrow["DISC_DESC"] = disc.DESCRIPTION;
                         discbblrow["DISC_HELPURL"] = disc.HELP_URL;
-                        discbblrow["CALLOUT_TEXT"] = callout.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                        discbblrow["CALLOUT_TEXT"] = callout.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
                         NORVERIO_PLACEMENT.CALLOUT_DATA.Rows.Add(discbblrow);
                     }
                 }

@@ -183,9 +183,9 @@ namespace PlaceBubbleNote
                                         // file may still hold after deserialization, so that combo
                                         // entries and filters show and compare the plain
                                         // characters.
-                                        row["CAT_CODE"] = cat.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-                                        row["CAT_NAME"] = cat.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-                                        row["CAT_DESC"] = cat.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                        row["CAT_CODE"] = cat.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+                                        row["CAT_NAME"] = cat.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+                                        row["CAT_DESC"] = cat.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
                                         row["BUBBLE_CODE"] = ndt_def.BUBBLE_CODE;
                                         row["NOTE_PREPEND"] = note_def.PREPEND;
                                         row["NOTE_JUST"] = note_def.NOTE_JUSTIFICATION;
@@ -196,7 +196,7 @@ namespace PlaceBubbleNote
                                         // fits in one DataTable cell; NOTE_LINE_COUNT keeps the
                                         // original number of lines.
                                         row["NOTE"] = string.Join(" | ", note_def.NOTE);
-                                        row["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                        row["NOTE"] = row["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
                                         NORVERIO_PLACEMENT.NORVERIO_DATA.Rows.Add(row);
                                     }
                                 }
@@ -253,7 +253,7 @@ namespace PlaceBubbleNote
                         row["DISC_NAME"] = disc.NAME;
                         row["DISC_DESC"] = disc.DESCRIPTION;
                         row["DISC_HELPURL"] = disc.HELP_URL;
-                        row["CALLOUT_TEXT"] = callout.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                        row["CALLOUT_TEXT"] = callout.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
 
                         NORVERIO_PLACEMENT.CALLOUT_DATA.Rows.Add(row);
                     }

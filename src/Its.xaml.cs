@@ -191,9 +191,9 @@ namespace PlaceBubbleNote
                                         // plain characters; &amp; is replaced first, so a value
                                         // like "&amp;lt;" becomes "<" after the following step
                                         // rather than staying "&lt;".
-                                        row["CAT_CODE"] = CATXML.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-                                        row["CAT_NAME"] = CATXML.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-                                        row["CAT_DESC"] = CATXML.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                        row["CAT_CODE"] = CATXML.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+                                        row["CAT_NAME"] = CATXML.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+                                        row["CAT_DESC"] = CATXML.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
                                         row["BUBBLE_CODE"] = NDEFXML.BUBBLE_CODE;
                                         row["NOTE_PREPEND"] = NOTEXML.PREPEND;
                                         row["NOTE_JUST"] = NOTEXML.NOTE_JUSTIFICATION;
@@ -204,7 +204,7 @@ namespace PlaceBubbleNote
                                         // separators.
                                         row["NOTE_LINE_COUNT"] = NOTEXML.NOTE.Count();
                                         row["NOTE"] = String.Join(" | ", NOTEXML.NOTE);
-                                        row["NOTE"] = row["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                        row["NOTE"] = row["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
 
                                         NORVERIO_PLACEMENT.NORVERIO_DATA.Rows.Add(row);
                                     }           
@@ -273,7 +273,7 @@ namespace PlaceBubbleNote
                         row1["DISC_NAME"] = DISCXML.NAME;
                         row1["DISC_DESC"] = DISCXML.DESCRIPTION;
                         row1["DISC_HELPURL"] = DISCXML.HELP_URL;
-                        row1["CALLOUT_TEXT"] = CALLOUTXML.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                        row1["CALLOUT_TEXT"] = CALLOUTXML.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
 
                         NORVERIO_PLACEMENT.CALLOUT_DATA.Rows.Add(row1);
                     }

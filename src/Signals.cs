@@ -214,11 +214,11 @@ namespace PlaceBubbleNote
                                         // CAT_NAME, CAT_DESC and CALLOUT_TEXT. The filters and the
                                         // combo boxes compare against these replaced strings.
                                         data1["CAT_CODE"] = CATEGORIES.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
-                                            .Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                            .Replace("&quot;", "\"").Replace("&apos;", "'");
                                         data1["CAT_NAME"] = CATEGORIES.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
-                                            .Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                            .Replace("&quot;", "\"").Replace("&apos;", "'");
                                         data1["CAT_DESC"] = CATEGORIES.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
-                                            .Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                            .Replace("&quot;", "\"").Replace("&apos;", "'");
                                         data1["BUBBLE_CODE"] = NOTE_DEF_TYPES.BUBBLE_CODE;
                                         data1["NOTE_PREPEND"] = NOTE_DEFS.PREPEND;
                                         data1["NOTE_JUST"] = NOTE_DEFS.NOTE_JUSTIFICATION;
@@ -294,7 +294,7 @@ namespace PlaceBubbleNote
                         dataC["DISC_DESC"] = DISCIPLINE.DESCRIPTION;
                         dataC["DISC_HELPURL"] = DISCIPLINE.HELP_URL;
                         dataC["CALLOUT_TEXT"] = CALLOUTS.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
-                            .Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                            .Replace("&quot;", "\"").Replace("&apos;", "'");
                         NORVERIO_PLACEMENT.CALLOUT_DATA.Rows.Add(dataC);
                     }
                 }

@@ -209,11 +209,10 @@ namespace PlaceBubbleNote
                                         dr2["NTYPE_LEGEND"] = dr["NTYPE_LEGEND"].ToString();
                                         // Entities are unescaped in order, with &amp; replaced
                                         // first. For example, "&amp;lt;" becomes "&lt;" and then
-                                        // "<". Note that &quot; is turned into "&#34;", not into a
-                                        // quote character.
-                                        dr2["CAT_CODE"] = category.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "\'");
-                                        dr2["CAT_NAME"] = category.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "\'");
-                                        dr2["CAT_DESC"] = category.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "\'");
+                                        // "<".
+                                        dr2["CAT_CODE"] = category.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "\'");
+                                        dr2["CAT_NAME"] = category.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "\'");
+                                        dr2["CAT_DESC"] = category.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "\'");
                                         dr2["BUBBLE_CODE"] = type.BUBBLE_CODE;
                                         dr2["NOTE_PREPEND"] = note.PREPEND;
                                         dr2["NOTE_JUST"] = note.NOTE_JUSTIFICATION;
@@ -224,7 +223,7 @@ namespace PlaceBubbleNote
                                         // "A | B".
                                         dr2["NOTE_LINE_COUNT"] = note.NOTE.Count();
                                         dr2["NOTE"] = string.Join(" | ", note.NOTE);
-                                        dr2["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "\'");
+                                        dr2["NOTE"] = dr2["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "\'");
 
                                         NORVERIO_PLACEMENT.NORVERIO_DATA.Rows.Add(dr2);
                                     }
@@ -289,7 +288,7 @@ namespace PlaceBubbleNote
 
                         dr["DISC_DESC"] = item.DESCRIPTION;
                         dr["DISC_HELPURL"] = item.HELP_URL;
-                        dr["CALLOUT_TEXT"] = co.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "\'");
+                        dr["CALLOUT_TEXT"] = co.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "\'");
                         NORVERIO_PLACEMENT.CALLOUT_DATA.Rows.Add(dr);
                     }
                 }

@@ -194,14 +194,13 @@ namespace PlaceBubbleNote
                                         // The deserializer has already decoded real XML entities,
                                         // so these Replace calls only act on entity text that is
                                         // still literal in the value, such as a doubly escaped
-                                        // "&amp;amp;". "&quot;" becomes the numeric form "&#34;",
-                                        // not a quote character, while the other four become their
-                                        // plain characters. The same chain is used for category
-                                        // code, name, description and callout text, so any change
-                                        // must be made to all of them.
-                                        Row2["CAT_CODE"] = notecategories.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-                                        Row2["CAT_NAME"] = notecategories.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-                                        Row2["CAT_DESC"] = notecategories.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                        // "&amp;amp;". All five become their plain characters.
+                                        // The same chain is used for category code, name,
+                                        // description and callout text, so any change must be made
+                                        // to all of them.
+                                        Row2["CAT_CODE"] = notecategories.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+                                        Row2["CAT_NAME"] = notecategories.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+                                        Row2["CAT_DESC"] = notecategories.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
                                         Row2["BUBBLE_CODE"] = notedeftype.BUBBLE_CODE;
                                         Row2["NOTE_PREPEND"] = notedef.PREPEND;
                                         Row2["NOTE_JUST"] = notedef.NOTE_JUSTIFICATION;
@@ -281,7 +280,7 @@ namespace PlaceBubbleNote
                         Row2["DISC_NAME"] = discipline.NAME;
                         Row2["DISC_DESC"] = discipline.DESCRIPTION;
                         Row2["DISC_HELPURL"] = discipline.HELP_URL;
-                        Row2["CALLOUT_TEXT"] = callout.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                        Row2["CALLOUT_TEXT"] = callout.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
                         //
                         NORVERIO_PLACEMENT.CALLOUT_DATA.Rows.Add(Row2);
                     }

@@ -182,15 +182,14 @@ namespace PlaceBubbleNote
                                         newrow["NTYPE_MENU"] = drow_discnotetype["NTYPE_MENU"].ToString();
                                         newrow["NTYPE_LEGEND"] = drow_discnotetype["NTYPE_LEGEND"].ToString();
                                         // XML entities left in the text are turned back into
-                                        // characters. "&quot;" becomes the numeric form "&#34;",
-                                        // not a bare quote. "&amp;" is replaced first, so
+                                        // characters. "&amp;" is replaced first, so
                                         // "&amp;lt;" ends up as "<".
                                         newrow["CAT_CODE"] = norverioDisciplineCategory.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
-                                            .Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                            .Replace("&quot;", "\"").Replace("&apos;", "'");
                                         newrow["CAT_NAME"] = norverioDisciplineCategory.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
-                                            .Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                            .Replace("&quot;", "\"").Replace("&apos;", "'");
                                         newrow["CAT_DESC"] = norverioDisciplineCategory.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
-                                            .Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                            .Replace("&quot;", "\"").Replace("&apos;", "'");
                                         newrow["BUBBLE_CODE"] = norverioDisciplineCategoryNoteDefNoteDefTyp.BUBBLE_CODE;
                                         newrow["NOTE_PREPEND"] = norverioDisciplineCategoryNoteDef.PREPEND;
                                         newrow["NOTE_JUST"] = norverioDisciplineCategoryNoteDef.NOTE_JUSTIFICATION;
@@ -203,7 +202,7 @@ namespace PlaceBubbleNote
                                         newrow["NOTE_LINE_COUNT"] = norverioDisciplineCategoryNoteDef.NOTE.Count();
                                         newrow["NOTE"] = String.Join(" | ", norverioDisciplineCategoryNoteDef.NOTE);
                                         newrow["NOTE"] = newrow["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
-                                            .Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                            .Replace("&quot;", "\"").Replace("&apos;", "'");
                                         NORVERIO_PLACEMENT.NORVERIO_DATA.Rows.Add(newrow);
                                     }
                                 }
@@ -263,7 +262,7 @@ namespace PlaceBubbleNote
                         newrow["DISC_DESC"] = norverioDiscipline.DESCRIPTION;
                         newrow["DISC_HELPURL"] = norverioDiscipline.HELP_URL;
                         newrow["CALLOUT_TEXT"] = norverioDisciplineCallout.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">")
-                            .Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                            .Replace("&quot;", "\"").Replace("&apos;", "'");
                         NORVERIO_PLACEMENT.CALLOUT_DATA.Rows.Add(newrow);
                     }
                 }

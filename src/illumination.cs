@@ -233,9 +233,9 @@ namespace PlaceBubbleNote
                                         // Entity text left in names, descriptions and notes after
                                         // deserialization is replaced here, so the combo boxes and
                                         // the placed text show the plain characters.
-                                        dr["CAT_CODE"] = category.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-                                        dr["CAT_NAME"] = category.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
-                                        dr["CAT_DESC"] = category.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                        dr["CAT_CODE"] = category.CODE.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+                                        dr["CAT_NAME"] = category.NAME.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+                                        dr["CAT_DESC"] = category.DESCRIPTION.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
                                         dr["BUBBLE_CODE"] = noteDeftype.BUBBLE_CODE;
                                         dr["NOTE_PREPEND"] = noteDef.PREPEND;
                                         dr["NOTE_JUST"] = noteDef.NOTE_JUSTIFICATION;
@@ -247,7 +247,7 @@ namespace PlaceBubbleNote
                                         // line breaks.
                                         dr["NOTE_LINE_COUNT"] = noteDef.NOTE.Count();
                                         dr["NOTE"] = String.Join(" | ", noteDef.NOTE);
-                                        dr["NOTE"] = dr["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                                        dr["NOTE"] = dr["NOTE"].ToString().Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
 
 
                                         NORVERIO_PLACEMENT.NORVERIO_DATA.Rows.Add(dr);
@@ -310,7 +310,7 @@ namespace PlaceBubbleNote
                         dr4["DISC_NAME"] = disciplineDef.NAME;
                         dr4["DISC_DESC"] = disciplineDef.DESCRIPTION;
                         dr4["DISC_HELPURL"] = disciplineDef.HELP_URL;
-                        dr4["CALLOUT_TEXT"] = bubble.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "&#34;").Replace("&apos;", "'");
+                        dr4["CALLOUT_TEXT"] = bubble.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
 
                         NORVERIO_PLACEMENT.CALLOUT_DATA.Rows.Add(dr4);
                         }
