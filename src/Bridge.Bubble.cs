@@ -147,11 +147,13 @@ namespace PlaceBubbleNote
 			XmlSerializer deserializerNORVERIO = new XmlSerializer(typeof(NORVERIO_DEF));
 			// The configured path is used as a prefix, so it must end with a directory separator
 			// for Bridge.xml to resolve.
-			TextReader tr = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString()
-				+ "Bridge.xml");
-			object objectNORVERIO = deserializerNORVERIO.Deserialize(tr);
-			NORVERIOXmlData3 = (NORVERIO_DEF)objectNORVERIO;
-			tr.Close();
+			using (TextReader tr = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString()
+				+ "Bridge.xml"))
+			{
+				object objectNORVERIO = deserializerNORVERIO.Deserialize(tr);
+				NORVERIOXmlData3 = (NORVERIO_DEF)objectNORVERIO;
+				tr.Close();
+			}
 
 			// Create dataTable data.
 			NORVERIO_PLACEMENT.NORVERIO_DATA.Clear();

@@ -108,11 +108,13 @@ namespace PlaceBubbleNote
         {
             XmlSerializer reader = new XmlSerializer(typeof(NORVERIO_DEF));
 
-            TextReader tr = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString() + "Hydraulic.xml");
-            object obj = reader.Deserialize(tr);
+            using (TextReader tr = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString() + "Hydraulic.xml"))
+            {
+                object obj = reader.Deserialize(tr);
 
-            NORVERIOXmlData7 = (NORVERIO_DEF)obj;
-            tr.Close();
+                NORVERIOXmlData7 = (NORVERIO_DEF)obj;
+                tr.Close();
+            }
 
             // The shared tables are static and also used by the other bubble windows, so they are
             // cleared and their columns rebuilt before each load. This keeps rows from an earlier

@@ -112,10 +112,12 @@ namespace PlaceBubbleNote
             XmlSerializer deserializer = new XmlSerializer(typeof(NORVERIO_DEF));
             // The catalog path is the configured folder with "its.xml" appended directly, so the
             // configured value must already end in a path separator.
-            TextReader reader = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString() + "its.xml");
-            object obj = deserializer.Deserialize(reader);
-            NORVERIOXmlData1 = (NORVERIO_DEF)obj;
-            reader.Close();
+            using (TextReader reader = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString() + "its.xml"))
+            {
+                object obj = deserializer.Deserialize(reader);
+                NORVERIOXmlData1 = (NORVERIO_DEF)obj;
+                reader.Close();
+            }
 
             // The shared tables are static and may hold rows from another discipline window;
             // clearing them before rebuilding columns keeps only this file's data.

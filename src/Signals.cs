@@ -140,10 +140,12 @@ namespace PlaceBubbleNote
             // The configured xml path is used as a prefix with no separator added, so it must
             // already end with a directory separator.
             string xml = GlobalSettings.CfgVarValue_xmlpath.ToString() + "signals.xml";
-            TextReader file = new StreamReader(xml);
-            object obj = reader.Deserialize(file);
-            NORVERIOXmlData = (NORVERIO_DEF)obj;
-            file.Close();
+            using (TextReader file = new StreamReader(xml))
+            {
+                object obj = reader.Deserialize(file);
+                NORVERIOXmlData = (NORVERIO_DEF)obj;
+                file.Close();
+            }
 
             // Rows are cleared before the columns are created, so a second load does not add
             // duplicate rows.

@@ -126,12 +126,13 @@ namespace PlaceBubbleNote
             XmlSerializer ser = new XmlSerializer(typeof(NORVERIO_DEF));
             // The file name is appended directly, so the configured XML path must already end with
             // a directory separator.
-            TextReader reader = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString() + "signing.xml");
+            using (TextReader reader = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString() + "signing.xml"))
+            {
+                object obj = ser.Deserialize(reader);
 
-            object obj = ser.Deserialize(reader);
-
-            NORVERIOXmlData6 = (NORVERIO_DEF)obj;
-            reader.Close();
+                NORVERIOXmlData6 = (NORVERIO_DEF)obj;
+                reader.Close();
+            }
             //initialize dataviews.
             NORVERIO_PLACEMENT.NORVERIO_DATA.Reset();
             NORVERIO_PLACEMENT.BBL_DATA.Reset();

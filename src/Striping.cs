@@ -116,10 +116,12 @@ namespace PlaceBubbleNote
             XmlSerializer serializer = new XmlSerializer(typeof(NORVERIO_DEF));
             // The configured folder value is joined directly to the file name, so it must end with
             // a path separator.
-            TextReader reader = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString() + "Striping.xml");
-            object obj = serializer.Deserialize(reader);
-            NORVERIOXmlData4 = (NORVERIO_DEF)obj;
-            reader.Close();
+            using (TextReader reader = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString() + "Striping.xml"))
+            {
+                object obj = serializer.Deserialize(reader);
+                NORVERIOXmlData4 = (NORVERIO_DEF)obj;
+                reader.Close();
+            }
             COSelectedFlag = false;
             // Clearing all variables on load
             NORVERIO_PLACEMENT.NORVERIO_DATA.Clear();

@@ -113,12 +113,14 @@ namespace PlaceBubbleNote
         {
             // The file path is the configured folder joined to the file name with no separator.
             // The configured value must therefore already end in a path separator. A missing or
-            // malformed file throws here, and the reader is then not closed.
+            // malformed file throws here; the reader is closed either way.
             var reader = new XmlSerializer(typeof(NORVERIO_DEF));
-            TextReader file_reader = new StreamReader(GlobalSettings.CfgVarValue_xmlpath + @"fdplans.xml");
-            var obj = reader.Deserialize(file_reader);
-            NORVERIOXmlData5 = (NORVERIO_DEF)obj;
-            file_reader.Close();
+            using (TextReader file_reader = new StreamReader(GlobalSettings.CfgVarValue_xmlpath + @"fdplans.xml"))
+            {
+                var obj = reader.Deserialize(file_reader);
+                NORVERIOXmlData5 = (NORVERIO_DEF)obj;
+                file_reader.Close();
+            }
             // The shared tables are emptied and given their columns before any rows are added,
             // because the code below writes to columns by name.
             NORVERIO_PLACEMENT.NORVERIO_DATA.Clear();

@@ -154,11 +154,12 @@ namespace PlaceBubbleNote
 
             // The folder value is joined to the file name without a separator, so the configured
             // path must end with one.
-            TextReader tr = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString() + "illumination.xml");
-
-            object obj = deserializer.Deserialize(tr);
-            NORVERIOXmlData2 = (NORVERIO_DEF)obj;
-            tr.Close();
+            using (TextReader tr = new StreamReader(GlobalSettings.CfgVarValue_xmlpath.ToString() + "illumination.xml"))
+            {
+                object obj = deserializer.Deserialize(tr);
+                NORVERIOXmlData2 = (NORVERIO_DEF)obj;
+                tr.Close();
+            }
 
             // The tables are shared across disciplines and are emptied before loading. Reset on
             // close also removes their columns, so the columns are created again on every load.
