@@ -347,6 +347,8 @@ namespace PlaceBubbleNote
 			this.cmbCategory.SelectedIndex = 0;
 			for (int i = 0; i < Categories.Length; i++)
 				cmbCategory.Items.Add(Categories.GetValue(i));
+			// The first category is selected once the list holds the new categories.
+			this.cmbCategory.SelectedIndex = 0;
 		}
 		//*******************************************************************************************
 

@@ -295,6 +295,9 @@ namespace PlaceBubbleNote
             {
                 cmbCategory.Items.Add(arrcategories.GetValue(i));
             }
+            // The first category is selected once the list holds the new categories, which
+            // rebuilds the note list for it.
+            cmbCategory.SelectedIndex = 0;
         }
 
         private void cmbCategory_SelectionChanged(object sender, SelectionChangedEventArgs e)
