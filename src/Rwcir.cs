@@ -7,8 +7,7 @@ using Bentley.DgnPlatformNET;
 using Bentley.DgnPlatformNET.Elements;
 using Bentley.GeometryNET;
 using Bentley.MstnPlatformNET;
-using BmdsIf = Bentley.Interop.MicroStationDGN;
-using Point3 = Bentley.Interop.MicroStationDGN.Point3d;
+using MicroStationDGN = Bentley.Interop.MicroStationDGN;
 
 namespace PlaceBubbleNote
 {
@@ -216,7 +215,7 @@ namespace PlaceBubbleNote
                         if (BubbleNoteinfo.BubbleCellname != Properties.Resources.RwcirB_Cellname)
                         {
                             Placecell(points[1]);
-                            AppAddin.ComApp.ShowTempMessage(BmdsIf.MsdStatusBarArea.Cells, " Note Cell Placed ");
+                            AppAddin.ComApp.ShowTempMessage(MicroStationDGN.MsdStatusBarArea.Cells, " Note Cell Placed ");
                             string cellibName = cellib;
                             var noteinfo = BubbleNoteinfo;
                             if (noteinfo.BubbleCellname == Properties.Resources.RwcirP_Cellname)
@@ -414,9 +413,9 @@ namespace PlaceBubbleNote
                 // next note gets a new group.
                 BlockIncrement.TempGG1 = AppAddin.ComApp.CurrentGraphicGroup;
                 AppAddin.ComApp.UpdateGraphicGroupNumber();
-                BmdsIf.ModelReference modelReference = AppAddin.ComApp.ActiveModelReference;
+                MicroStationDGN.ModelReference modelReference = AppAddin.ComApp.ActiveModelReference;
                 var elementID = (long)routeLine.ElementId;
-                BmdsIf.Element element = modelReference.GetElementByID(ref elementID);
+                MicroStationDGN.Element element = modelReference.GetElementByID(ref elementID);
                 element.GraphicGroup = BlockIncrement.TempGG1;
                 element.Rewrite();
                 BlockIncrement.LineEleFound = 0;
@@ -452,9 +451,9 @@ namespace PlaceBubbleNote
                     routeLine = lstrEle;
                     BlockIncrement.TempGG1 = AppAddin.ComApp.CurrentGraphicGroup;
                     AppAddin.ComApp.UpdateGraphicGroupNumber();
-                    BmdsIf.ModelReference modelReference = AppAddin.ComApp.ActiveModelReference;
+                    MicroStationDGN.ModelReference modelReference = AppAddin.ComApp.ActiveModelReference;
                     var elementID = (long)lstrEle.ElementId;
-                    BmdsIf.Element element = modelReference.GetElementByID(ref elementID);
+                    MicroStationDGN.Element element = modelReference.GetElementByID(ref elementID);
                     element.GraphicGroup = BlockIncrement.TempGG1;
                     element.Rewrite();
                     BlockIncrement.LineEleFound = 0;
@@ -599,7 +598,7 @@ namespace PlaceBubbleNote
                     //Scale values of the cell column,row in 'Point3D' variable
                     string cellName = string.Empty;
                     cellName = BubbleNoteinfo.BubbleCellname;
-                    BmdsIf.Point3d Scale;
+                    MicroStationDGN.Point3d Scale;
                     Scale.X = 1.0;
                     Scale.Y = 1.0;
                     Scale.Z = 1.0;
@@ -620,7 +619,7 @@ namespace PlaceBubbleNote
                     double cellAngle = 0;
                     cellAngle = AppAddin.ComApp.ActiveSettings.Angle;
                     int axis = 2;
-                    BmdsIf.Matrix3d rotMatrix = AppAddin.ComApp.Matrix3dFromAxisAndRotationAngle(axis, cellAngle);
+                    MicroStationDGN.Matrix3d rotMatrix = AppAddin.ComApp.Matrix3dFromAxisAndRotationAngle(axis, cellAngle);
                     // For parcel and A cells, the cell takes the picked line's direction. When the
                     // X axis points left and the Y axis points down, both rows are negated, which
                     // turns the cell by 180 degrees so its text reads upright. For example, a line
@@ -680,14 +679,14 @@ namespace PlaceBubbleNote
                     p1 = inPoint;
                     p1.ScaleInPlace(1.0 / Session.Instance.GetActiveDgnModel().GetModelInfo().UorPerMaster);
 
-                    BmdsIf.Point3d origin = new BmdsIf.Point3d();
+                    MicroStationDGN.Point3d origin = new MicroStationDGN.Point3d();
                     origin.X = p1.X;
                     origin.Y = p1.Y;
                     origin.Z = p1.Z;
 
                     //Create cell element at the given point
                     bool createCellElementWithhotspot = true;
-                    BmdsIf.CellElement cellElement = AppAddin.ComApp.CreateCellElement2(cellName, ref origin, ref Scale, createCellElementWithhotspot, ref rotMatrix);
+                    MicroStationDGN.CellElement cellElement = AppAddin.ComApp.CreateCellElement2(cellName, ref origin, ref Scale, createCellElementWithhotspot, ref rotMatrix);
 
                     if (BubbleNoteinfo.BubbleCellname == Properties.Resources.RwcirP_Cellname)
                     {
@@ -709,8 +708,8 @@ namespace PlaceBubbleNote
                     // The annotation flag is set after the cell has been added to the model, so the
                     // cell is rewritten to store it.
                     AppAddin.ComApp.ActiveModelReference.AddElement(cellElement);
-                    cellElement.Redraw(BmdsIf.MsdDrawingMode.Normal);
-                    BmdsIf.PropertyHandler newPropertyHandler = AppAddin.ComApp.CreatePropertyHandler(cellElement);
+                    cellElement.Redraw(MicroStationDGN.MsdDrawingMode.Normal);
+                    MicroStationDGN.PropertyHandler newPropertyHandler = AppAddin.ComApp.CreatePropertyHandler(cellElement);
                     newPropertyHandler.SelectByAccessString("IsAnnotation");
                     object valueAnno = true;
                     newPropertyHandler.SetValue(ref valueAnno);
@@ -756,7 +755,7 @@ namespace PlaceBubbleNote
                 string cellName = string.Empty;
                 cellName = BubbleNoteinfo.BubbleCellname;
 
-                BmdsIf.Point3d Scale;
+                MicroStationDGN.Point3d Scale;
                 Scale.X = 1;
                 Scale.Y = 1;
                 Scale.Z = 1;
@@ -776,7 +775,7 @@ namespace PlaceBubbleNote
                 cellAngle = AppAddin.ComApp.ActiveSettings.Angle;
                 int axis = 2;
                 //Create new rotation matrix from the previously defined axis and angle.
-                BmdsIf.Matrix3d rotMatrix = AppAddin.ComApp.Matrix3dFromAxisAndRotationAngle(axis, cellAngle);
+                MicroStationDGN.Matrix3d rotMatrix = AppAddin.ComApp.Matrix3dFromAxisAndRotationAngle(axis, cellAngle);
                 if (BubbleNoteinfo.BubbleCellname == Properties.Resources.RwcirP_Cellname || BubbleNoteinfo.BubbleCellname == Properties.Resources.RwcirA_Cellname)
                 {
                     if (element.ElementType == MSElementType.Line)
@@ -828,14 +827,14 @@ namespace PlaceBubbleNote
                 p1 = inPoint;
                 p1.ScaleInPlace(1.0 / Session.Instance.GetActiveDgnModel().GetModelInfo().UorPerMaster);
 
-                BmdsIf.Point3d origin = new BmdsIf.Point3d();
+                MicroStationDGN.Point3d origin = new MicroStationDGN.Point3d();
                 origin.X = p1.X;
                 origin.Y = p1.Y;
                 origin.Z = p1.Z;
 
                 //Create cell element at the given point
                 bool createCellElementWithhotspot = true;
-                BmdsIf.CellElement cellElement = AppAddin.ComApp.CreateCellElement2(cellName, ref origin, ref Scale, createCellElementWithhotspot, ref rotMatrix);
+                MicroStationDGN.CellElement cellElement = AppAddin.ComApp.CreateCellElement2(cellName, ref origin, ref Scale, createCellElementWithhotspot, ref rotMatrix);
                 if (BubbleNoteinfo.BubbleCellname == Properties.Resources.RwcirP_Cellname)
                 {
                     cellElement = EditParcelCell(cellElement);
@@ -844,7 +843,7 @@ namespace PlaceBubbleNote
                 {
                     cellElement = EditBlockCell(cellElement);
                 }
-                cellElement.Redraw(BmdsIf.MsdDrawingMode.Temporary);
+                cellElement.Redraw(MicroStationDGN.MsdDrawingMode.Temporary);
                 return true;
             }
             else
@@ -859,10 +858,10 @@ namespace PlaceBubbleNote
         /// the second gets Code2. A cell with more than two text elements would index past
         /// textArray and throw.
         /// </summary>
-        private BmdsIf.CellElement EditParcelCell(BmdsIf.CellElement HexCell)
+        private MicroStationDGN.CellElement EditParcelCell(MicroStationDGN.CellElement HexCell)
         {
-            var elem = default(BmdsIf.Element);
-            var textElem = default(BmdsIf.TextElement);
+            var elem = default(MicroStationDGN.Element);
+            var textElem = default(MicroStationDGN.TextElement);
             int counter = 0;
            
 
@@ -896,10 +895,10 @@ namespace PlaceBubbleNote
         /// This works the same way as EditParcelCell: text elements take Code1, then Code2, and a
         /// third text element would throw.
         /// </summary>
-        private BmdsIf.CellElement EditBlockCell(BmdsIf.CellElement HexCell)
+        private MicroStationDGN.CellElement EditBlockCell(MicroStationDGN.CellElement HexCell)
         {
-            var elem = default(BmdsIf.Element);
-            var textElem = default(BmdsIf.TextElement);
+            var elem = default(MicroStationDGN.Element);
+            var textElem = default(MicroStationDGN.TextElement);
 
             int counter = 0;
 
