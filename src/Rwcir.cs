@@ -215,7 +215,7 @@ namespace PlaceBubbleNote
                         if (BubbleNoteinfo.BubbleCellname != Properties.Resources.RwcirB_Cellname)
                         {
                             Placecell(points[1]);
-                            AppAddin.ComApp.ShowTempMessage(MicroStationDGN.MsdStatusBarArea.Cells, " Note Cell Placed ");
+                            AppAddin.ComApp.ShowTempMessage(MicroStationDGN.MsdStatusBarArea.msdStatusBarAreaLeft, " Note Cell Placed ");
                             string cellibName = cellib;
                             var noteinfo = BubbleNoteinfo;
                             if (noteinfo.BubbleCellname == Properties.Resources.RwcirP_Cellname)
@@ -708,7 +708,7 @@ namespace PlaceBubbleNote
                     // The annotation flag is set after the cell has been added to the model, so the
                     // cell is rewritten to store it.
                     AppAddin.ComApp.ActiveModelReference.AddElement(cellElement);
-                    cellElement.Redraw(MicroStationDGN.MsdDrawingMode.Normal);
+                    cellElement.Redraw(MicroStationDGN.MsdDrawingMode.msdDrawingModeNormal);
                     MicroStationDGN.PropertyHandler newPropertyHandler = AppAddin.ComApp.CreatePropertyHandler(cellElement);
                     newPropertyHandler.SelectByAccessString("IsAnnotation");
                     object valueAnno = true;
@@ -843,7 +843,7 @@ namespace PlaceBubbleNote
                 {
                     cellElement = EditBlockCell(cellElement);
                 }
-                cellElement.Redraw(MicroStationDGN.MsdDrawingMode.Temporary);
+                cellElement.Redraw(MicroStationDGN.MsdDrawingMode.msdDrawingModeTemporary);
                 return true;
             }
             else

@@ -11,9 +11,9 @@ namespace Bentley.Interop.MicroStationDGN
 {
     public enum MsdConversionMode { msdConversionModeAlways = 1 }
 
-    public enum MsdStatusBarArea { msdStatusBarAreaLeft = 0, Cells = msdStatusBarAreaLeft }
+    public enum MsdStatusBarArea { msdStatusBarAreaLeft = 0 }
 
-    public enum MsdDrawingMode { msdDrawingModeNormal = 0, Normal = msdDrawingModeNormal, msdDrawingModeTemporary = 2, Temporary = msdDrawingModeTemporary }
+    public enum MsdDrawingMode { msdDrawingModeNormal = 0, msdDrawingModeTemporary = 2 }
 
     public enum MsdTextJustification { msdTextJustificationLeftTop = 0, msdTextJustificationLeftCenter = 1 }
 
