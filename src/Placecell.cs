@@ -760,12 +760,12 @@ namespace PlaceBubbleNote
 
         public CellElement EditCellText(CellElement HexCell)
         {
-            int pixel = 0;
+            int depth = 0;
 
 
             string[] codearr = new string[2];
 
-            while (HexCell.MoveToNextElement(true, ref pixel))
+            while (HexCell.MoveToNextElement(true, ref depth))
 
             {
 
@@ -875,7 +875,7 @@ namespace PlaceBubbleNote
 
         private CellElement EditSeccorCell(CellElement HexCell) //Cell Edit Target range median transition
         {
-            int pixel = 0;
+            int depth = 0;
             int counter = 0;
 
             string[] numarr = new string[4];
@@ -889,7 +889,7 @@ namespace PlaceBubbleNote
             numarr[3] = BubbleNoteinfo.SNum[2];
 
 
-            while (HexCell.MoveToNextElement(true, ref pixel))
+            while (HexCell.MoveToNextElement(true, ref depth))
 
             {
 
