@@ -304,12 +304,10 @@ namespace PlaceBubbleNote
                 // row below the heading or below the previous note.
                 GetPlacementPoint(noteRecord, firstDiscCell);
 
-                Bentley.GeometryNET.DPoint3d cenountOrigin = originPoint;
-
                 Bentley.Interop.MicroStationDGN.Point3d createPoint1;
-                createPoint1.X = cenountOrigin.X;
-                createPoint1.Y = cenountOrigin.Y;
-                createPoint1.Z = cenountOrigin.Z;
+                createPoint1.X = originPoint.X;
+                createPoint1.Y = originPoint.Y;
+                createPoint1.Z = originPoint.Z;
 
                 // Use the annotation scale factor for the offsets
                 double AnnotationScaleFactor = Session.Instance.GetActiveDgnModelRef().GetModelInfo().AnnotationScaleFactor;
@@ -339,7 +337,7 @@ namespace PlaceBubbleNote
                     // gets stored already carries the note text.
                     bblCell = EditCellText(noteRecord, bubbleRecord, bblCell);
                     bblCell.GraphicGroup = GGNumber;
-                    AppAddin.ComApp.ActiveModelReference.AddElement((Bentley.Interop.MicroStationDGN.Element)bblCell);
+                    AppAddin.ComApp.ActiveModelReference.AddElement(bblCell);
                     bblCell.Redraw(MsdDrawingMode.msdDrawingModeNormal);
 
                     // The cell is marked as an annotation so that it follows the model's
@@ -423,8 +421,8 @@ namespace PlaceBubbleNote
             // text nodes are reached too.
             while (HexCell.MoveToNextElement(true))
             {
-                Bentley.Interop.MicroStationDGN.Element CellElement = HexCell.CopyCurrentElement();
-                if(CellElement.IsTextNodeElement())
+                Bentley.Interop.MicroStationDGN.Element nextElement = HexCell.CopyCurrentElement();
+                if(nextElement.IsTextNodeElement())
                 {
                     if(noteRecord["BUBBLE_CODE"].ToString().ToLower() == "hdg")
                     {
@@ -435,14 +433,13 @@ namespace PlaceBubbleNote
                     }
                     else
                     {
-                        TextNodeElement myTxtElm = HexCell.CopyCurrentElement().AsTextNodeElement();
                         HexCell.DeleteCurrentElement();
                     }
                 }
 
-                if (CellElement.IsTextElement())
+                if (nextElement.IsTextElement())
                 {
-                    TextElement myTxtElm = CellElement.AsTextElement();
+                    TextElement myTxtElm = nextElement.AsTextElement();
 
                     if (myTxtElm.Text == "@1")
                     {
@@ -542,7 +539,7 @@ namespace PlaceBubbleNote
         /// </summary>
         private static void GetTextStylesInDgnLibs(string legendTextstyle)
         {
-            foreach (DgnFile dgnFile in new DgnLibIterator((DgnLibSelector)1024))
+            foreach (DgnFile dgnFile in new DgnLibIterator(DgnLibSelector.DgnFileLibraryType))
             {
                 foreach (DgnTextStyle textStyle in dgnFile.GetTextStyles())
                 {
