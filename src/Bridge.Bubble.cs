@@ -382,10 +382,9 @@ namespace PlaceBubbleNote
 			string placenote = cmbNote.SelectedItem as string;
 			if (placenote != null)
 			{
-				string[] noteData = null;
 				// Splits "TOP/BOTTOM: body" at its first ": "; noteData[1] is the whole body that
 				// holds the note lines and placeholders.
-				noteData = placenote.Split(new string[] { ": " }, 2, StringSplitOptions.None);
+				string[] noteData = placenote.Split(new string[] { ": " }, 2, StringSplitOptions.None);
 				// The full note text is matched exactly, with quotes doubled for the filter
 				// syntax.
 				string specificFilter = discFilter + " And " + noteTypeFilter + " And " + categoryFilter + " And " + "NOTE = " + "'" + (placenote.Replace("'", "''")) + "'";

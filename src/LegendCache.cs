@@ -277,8 +277,7 @@ namespace PlaceBubbleNote
                     lastNoteNumLines = "1";
                 }
 
-                string bubbleCode = string.Empty;
-                bubbleCode = noteRecord["BUBBLE_CODE"].ToString();
+                string bubbleCode = noteRecord["BUBBLE_CODE"].ToString();
                 
 
                 Point3d scale;

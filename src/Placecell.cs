@@ -431,9 +431,7 @@ namespace PlaceBubbleNote
             if (AppAddin.ComApp.IsCellLibraryAttached)
              {
 
-                String cellname = String.Empty;
-
-                cellname = BubbleNoteinfo.BubbleCellname;
+                String cellname = BubbleNoteinfo.BubbleCellname;
 
                 Point3d cellscale;
                 cellscale.X = 1.0;
@@ -450,8 +448,7 @@ namespace PlaceBubbleNote
                 cellscale.Y = scaledPoint.Y;
                 cellscale.Z = scaledPoint.Z;
 
-                 double angle = 0.0;                 
-                angle = AppAddin.ComApp.ActiveSettings.Angle;
+                 double angle = AppAddin.ComApp.ActiveSettings.Angle;
 
                 // The cell and text rotate about Z (axis 2) by the active angle.
                 Matrix3d viewRotation = AppAddin.ComApp.Matrix3dFromAxisAndRotationAngle(2, angle);
@@ -624,9 +621,7 @@ namespace PlaceBubbleNote
             if (AppAddin.ComApp.IsCellLibraryAttached)
             {
 
-                String cellname = String.Empty;
-
-                cellname = BubbleNoteinfo.BubbleCellname;
+                String cellname = BubbleNoteinfo.BubbleCellname;
 
                 Point3d cellscale;
                 cellscale.X = 1.0;
@@ -649,9 +644,7 @@ namespace PlaceBubbleNote
                 cellscale.Y = scaledPoint.Y;
                 cellscale.Z = scaledPoint.Z;
 
-                double angle = 0.0;
-               
-                angle = AppAddin.ComApp.ActiveSettings.Angle;
+                double angle = AppAddin.ComApp.ActiveSettings.Angle;
 
                 Matrix3d viewRotation = AppAddin.ComApp.Matrix3dFromAxisAndRotationAngle(2, angle);
 
@@ -763,7 +756,6 @@ namespace PlaceBubbleNote
             int depth = 0;
 
 
-            string[] codearr = new string[2];
 
             while (HexCell.MoveToNextElement(true, ref depth))
 
@@ -849,7 +841,7 @@ namespace PlaceBubbleNote
                         {
                             // Split always returns at least one element, so index 0 is always
                             // present, even when "^" is the first character.
-                            codearr = BubbleNoteinfo.Code2.Split('^');
+                            string[] codearr = BubbleNoteinfo.Code2.Split('^');
 
                             BubbleNoteinfo.Code2 = codearr[0];
 

@@ -596,8 +596,7 @@ namespace PlaceBubbleNote
             {
                 {
                     //Scale values of the cell column,row in 'Point3D' variable
-                    string cellName = string.Empty;
-                    cellName = BubbleNoteinfo.BubbleCellname;
+                    string cellName = BubbleNoteinfo.BubbleCellname;
                     MicroStationDGN.Point3d Scale;
                     Scale.X = 1.0;
                     Scale.Y = 1.0;
@@ -616,8 +615,7 @@ namespace PlaceBubbleNote
                     Scale.Z = dpoint3D.Z;
 
                     //Rotating angle of the cell element
-                    double cellAngle = 0;
-                    cellAngle = AppAddin.ComApp.ActiveSettings.Angle;
+                    double cellAngle = AppAddin.ComApp.ActiveSettings.Angle;
                     int axis = 2;
                     MicroStationDGN.Matrix3d rotMatrix = AppAddin.ComApp.Matrix3dFromAxisAndRotationAngle(axis, cellAngle);
                     // For parcel and A cells, the cell takes the picked line's direction. When the
@@ -675,8 +673,7 @@ namespace PlaceBubbleNote
                     // Points from the .NET API are in units of resolution, but the COM call
                     // expects master units. For example, with 10000 per master unit, 25000 becomes
                     // 2.5.
-                    var p1 = new DPoint3d();
-                    p1 = inPoint;
+                    var p1 = inPoint;
                     p1.ScaleInPlace(1.0 / Session.Instance.GetActiveDgnModel().GetModelInfo().UorPerMaster);
 
                     MicroStationDGN.Point3d origin = new MicroStationDGN.Point3d();
@@ -752,8 +749,7 @@ namespace PlaceBubbleNote
 
 
                 //Scale values of the cell column,row in 'Point3D' variable
-                string cellName = string.Empty;
-                cellName = BubbleNoteinfo.BubbleCellname;
+                string cellName = BubbleNoteinfo.BubbleCellname;
 
                 MicroStationDGN.Point3d Scale;
                 Scale.X = 1;
@@ -771,8 +767,7 @@ namespace PlaceBubbleNote
 
 
                 //Rotating angle of the cell element
-                double cellAngle = 0;
-                cellAngle = AppAddin.ComApp.ActiveSettings.Angle;
+                double cellAngle = AppAddin.ComApp.ActiveSettings.Angle;
                 int axis = 2;
                 //Create new rotation matrix from the previously defined axis and angle.
                 MicroStationDGN.Matrix3d rotMatrix = AppAddin.ComApp.Matrix3dFromAxisAndRotationAngle(axis, cellAngle);
@@ -823,8 +818,7 @@ namespace PlaceBubbleNote
                 }
 
 
-                var p1 = new DPoint3d();
-                p1 = inPoint;
+                var p1 = inPoint;
                 p1.ScaleInPlace(1.0 / Session.Instance.GetActiveDgnModel().GetModelInfo().UorPerMaster);
 
                 MicroStationDGN.Point3d origin = new MicroStationDGN.Point3d();
@@ -860,8 +854,6 @@ namespace PlaceBubbleNote
         /// </summary>
         private MicroStationDGN.CellElement EditParcelCell(MicroStationDGN.CellElement HexCell)
         {
-            var elem = default(MicroStationDGN.Element);
-            var textElem = default(MicroStationDGN.TextElement);
             int counter = 0;
            
 
@@ -872,10 +864,10 @@ namespace PlaceBubbleNote
            
             while (HexCell.MoveToNextElement(true))
             {
-                elem = HexCell.CopyCurrentElement();
+                var elem = HexCell.CopyCurrentElement();
                 if (elem.IsTextElement())
                 {
-                    textElem = elem.AsTextElement();
+                    var textElem = elem.AsTextElement();
 
 
                     textElem.Text = textArray[counter];
@@ -897,8 +889,6 @@ namespace PlaceBubbleNote
         /// </summary>
         private MicroStationDGN.CellElement EditBlockCell(MicroStationDGN.CellElement HexCell)
         {
-            var elem = default(MicroStationDGN.Element);
-            var textElem = default(MicroStationDGN.TextElement);
 
             int counter = 0;
 
@@ -910,10 +900,10 @@ namespace PlaceBubbleNote
 
             while (HexCell.MoveToNextElement(true))
             {
-                elem = HexCell.CopyCurrentElement();
+                var elem = HexCell.CopyCurrentElement();
                 if (elem.IsTextElement())
                 {
-                    textElem = elem.AsTextElement();
+                    var textElem = elem.AsTextElement();
 
 
                     textElem.Text = textArray[counter];

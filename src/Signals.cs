@@ -402,11 +402,10 @@ namespace PlaceBubbleNote
 
             if (note != null)
             {
-                string[] notes = null;
                 // Example: "A/B: Lamp | Pole" splits into "A/B" and "Lamp | Pole"; the second part
                 // is the stored NOTE.
                 // Only the first ": " splits, so a note holding ": " or an empty code stays whole.
-                notes = note.Split(new[] { ": " }, 2, StringSplitOptions.None);
+                string[] notes = note.Split(new[] { ": " }, 2, StringSplitOptions.None);
                 var noteNew = discFilter + " And " + noteTypeFilter + " And " + categoryFilter 
                         + " And NOTE = " + "'" + notes[1].Replace("'", "''") + "'";
                 DataRow[] drRead = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(noteNew);

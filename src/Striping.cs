@@ -407,12 +407,11 @@ namespace PlaceBubbleNote
             string selectedItem = cmbNote.SelectedItem as string;
             if (selectedItem != null)
             {
-                string[] NotelineCode = null;
                 string[] Delimiters = { ": " };
                 // This split relies on the "CODE: note" or "TOP/BOTTOM: note" display format built
                 // in the category handler. Element 1 is the text after the first ": ", so a note
                 // containing a further ": " is kept whole, and an empty code still gives two parts.
-                NotelineCode = selectedItem.Split(Delimiters, 2, StringSplitOptions.None);
+                string[] NotelineCode = selectedItem.Split(Delimiters, 2, StringSplitOptions.None);
                 string noteFilter = discFilter + " And " + noteTypeFilter + " And " + categoryFilter +
                     " And NOTE = '" + NotelineCode[1].Replace("'", "''") + "'";
                 DataRow[] foundBubblenote = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(noteFilter);

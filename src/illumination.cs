@@ -417,11 +417,10 @@ namespace PlaceBubbleNote
             {
             if ((cmbNote.SelectedItem as string) != null)
                 {
-                string[] note = null;
                 string[] splitString = { ": " };
                 // The item is split only at the first ": ", so ": " inside the note text is kept.
                 // This relies on the top and bottom line codes not containing ": ".
-                note = (cmbNote.SelectedItem as string).Split(splitString, 2, StringSplitOptions.None);
+                string[] note = (cmbNote.SelectedItem as string).Split(splitString, 2, StringSplitOptions.None);
 
                 // note[1] is the stored note text with its " | " separators, so it matches the
                 // NOTE column exactly.
