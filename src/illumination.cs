@@ -305,19 +305,19 @@ namespace PlaceBubbleNote
                     {
                     for (int calloutCount = 0; calloutCount < disciplineDef.CALLOUTS.Count(); calloutCount++)
                         {
-                        string bubble = disciplineDef.CALLOUTS[calloutCount];
+                        string callout = disciplineDef.CALLOUTS[calloutCount];
                         dr4 = NORVERIO_PLACEMENT.CALLOUT_DATA.NewRow();
                         dr4["DISC_CODE"] = disciplineDef.CODE;
                         dr4["DISC_NAME"] = disciplineDef.NAME;
                         dr4["DISC_DESC"] = disciplineDef.DESCRIPTION;
                         dr4["DISC_HELPURL"] = disciplineDef.HELP_URL;
-                        dr4["CALLOUT_TEXT"] = bubble.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
+                        dr4["CALLOUT_TEXT"] = callout.Replace("&amp;", "&").Replace("&lt;", "<").Replace("&gt;", ">").Replace("&quot;", "\"").Replace("&apos;", "'");
 
                         NORVERIO_PLACEMENT.CALLOUT_DATA.Rows.Add(dr4);
                         }
                     }
                 }
-            // Filter the resource types for the discipline
+            // Filter the note types for the discipline
 
             discFilter = "DISC_CODE = 'ILM'";
             // Only rows of the ILM discipline feed this dialog. The later filters all start from
@@ -326,11 +326,11 @@ namespace PlaceBubbleNote
             // Distinct keeps the order in which menu names first appear, so the note type list
             // follows the order of the file.
             var ntypeMenu = filteredRows.OfType<DataRow>().Select(k => k["NTYPE_MENU"].ToString()).Distinct();
-            string[] resourceTypeNames = ntypeMenu.ToArray();
+            string[] noteTypeNames = ntypeMenu.ToArray();
 
-            for (int x = 0; x < resourceTypeNames.Length; x++)
+            for (int x = 0; x < noteTypeNames.Length; x++)
                 {
-                cmbNoteType.Items.Add(resourceTypeNames.GetValue(x));
+                cmbNoteType.Items.Add(noteTypeNames.GetValue(x));
                 }
             //Get the Help URL
             helpurl = filteredRows[0]["DISC_HELPURL"].ToString();
@@ -340,12 +340,12 @@ namespace PlaceBubbleNote
 
         private void cmbNoteType_SelectionChanged(object sender, SelectionChangedEventArgs e)
             {
-            string noteTypeselectedResource = (cmbNoteType.SelectedItem as string);
+            string selectedNoteType = (cmbNoteType.SelectedItem as string);
             bool restoreListSelection = false;
 
             // Single quotes are doubled because the value goes inside a DataTable expression
             // literal. A null selection becomes an empty name, and that matches no rows.
-            noteTypeFilter = discFilter + " And NTYPE_MENU = '" + (noteTypeselectedResource ?? "").Replace("'", "''") + "'";
+            noteTypeFilter = discFilter + " And NTYPE_MENU = '" + (selectedNoteType ?? "").Replace("'", "''") + "'";
             DataRow[] filteredRows = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(noteTypeFilter);
             var categoryNames = filteredRows.OfType<DataRow>().Select(k => k["CAT_NAME"].ToString()).Distinct();
             string[] categoryNameList = categoryNames.ToArray();
@@ -394,14 +394,14 @@ namespace PlaceBubbleNote
                 // The row of each note is looked up again to read its codes. Items read "TOP:
                 // note", or "TOP/BOTTOM: note" when a bottom line exists. CmbNote_SelectionChanged
                 // depends on this format.
-                string maintenenceFilter = discFilter + " And " + noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + noteNameList.GetValue(x).ToString().Replace("'", "''") + "'";
-                DataRow[] maintenenceRows = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(maintenenceFilter);
+                string noteFilter = discFilter + " And " + noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + noteNameList.GetValue(x).ToString().Replace("'", "''") + "'";
+                DataRow[] noteRows = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(noteFilter);
 
                 // A note whose row is not found again is left out of the list.
-                if (maintenenceRows.Count() > 0)
+                if (noteRows.Count() > 0)
                     {
-                    string code_1 = maintenenceRows[0]["NOTE_TOP_LINE"].ToString();
-                    string code_2 = maintenenceRows[0]["NOTE_BOTTOM_LINE"].ToString();
+                    string code_1 = noteRows[0]["NOTE_TOP_LINE"].ToString();
+                    string code_2 = noteRows[0]["NOTE_BOTTOM_LINE"].ToString();
 
                     if (code_2 == "")
                         cmbNote.Items.Add(code_1 + ": " + noteNameList.GetValue(x));
@@ -432,14 +432,14 @@ namespace PlaceBubbleNote
                     {
                     // When several rows match, the first one supplies the legend, bubble code and
                     // line codes.
-                    bubblenoteInfo2.LegendText = (string)noteRows[0]["NTYPE_LEGEND"].ToString();
-                    bblCode = (string)noteRows[0]["BUBBLE_CODE"].ToString();
+                    bubblenoteInfo2.LegendText = noteRows[0]["NTYPE_LEGEND"].ToString();
+                    bblCode = noteRows[0]["BUBBLE_CODE"].ToString();
 
 
-                    bubblenoteInfo2.NotePrepend = (string)noteRows[0]["NOTE_PREPEND"].ToString();
-                    bubblenoteInfo2.Code1 = (string)noteRows[0]["NOTE_TOP_LINE"].ToString();
-                    bubblenoteInfo2.Code2 = (string)noteRows[0]["NOTE_BOTTOM_LINE"].ToString();
-                    bubblenoteInfo2.Note_Just = (string)noteRows[0]["NOTE_JUST"].ToString();
+                    bubblenoteInfo2.NotePrepend = noteRows[0]["NOTE_PREPEND"].ToString();
+                    bubblenoteInfo2.Code1 = noteRows[0]["NOTE_TOP_LINE"].ToString();
+                    bubblenoteInfo2.Code2 = noteRows[0]["NOTE_BOTTOM_LINE"].ToString();
+                    bubblenoteInfo2.Note_Just = noteRows[0]["NOTE_JUST"].ToString();
 
                     // The bubble properties come from the bubble definition of the same
                     // discipline. If none matches, the values from the previous selection are
@@ -448,23 +448,23 @@ namespace PlaceBubbleNote
                     DataRow[] bblRows = NORVERIO_PLACEMENT.BBL_DATA.Select(bblFilter);
                     if (bblRows.Count() > 0)
                         {
-                        bubblenoteInfo2.LeaderWeight = (string)bblRows[0]["LEADWT"].ToString();
-                        bubblenoteInfo2.LeaderColor = (string)bblRows[0]["LEADCL"].ToString();
-                        bubblenoteInfo2.LeaderStyle = (string)bblRows[0]["LEADST"].ToString();
-                        bubblenoteInfo2.LegendFont = (string)bblRows[0]["LGNDFNT"].ToString();
-                        bubblenoteInfo2.LegendTextWidth = (string)bblRows[0]["LGNDTXTWD"].ToString();
-                        bubblenoteInfo2.LegendTextHeight = (string)bblRows[0]["LGNDTXTHT"].ToString();
-                        bubblenoteInfo2.LegendColor = (string)bblRows[0]["LGNDCL"].ToString();
-                        bubblenoteInfo2.LegendWeight = (string)bblRows[0]["LGNDWT"].ToString();
-                        bubblenoteInfo2.LegendStyle = (string)bblRows[0]["LGNDST"].ToString();
-                        bubblenoteInfo2.LegendDistance = (string)bblRows[0]["LGNDDIST"].ToString();
-                        bubblenoteInfo2.LegendLines = (string)bblRows[0]["LGNDMAXLN"].ToString();
-                        bubblenoteInfo2.LegendWidth = (string)bblRows[0]["LGNDLNWD"].ToString();
-                        bubblenoteInfo2.MarginOffsetH = (string)bblRows[0]["MGNOFFH"].ToString();
-                        bubblenoteInfo2.MarginOffsetV = (string)bblRows[0]["MGNOFFV"].ToString();
-                        bubblenoteInfo2.ScaleX = (string)bblRows[0]["SCALEX"].ToString();
-                        bubblenoteInfo2.ScaleY = (string)bblRows[0]["SCALEY"].ToString();
-                        bubblenoteInfo2.LineSpacing = (string)bblRows[0]["LGNDLNSPC"].ToString();
+                        bubblenoteInfo2.LeaderWeight = bblRows[0]["LEADWT"].ToString();
+                        bubblenoteInfo2.LeaderColor = bblRows[0]["LEADCL"].ToString();
+                        bubblenoteInfo2.LeaderStyle = bblRows[0]["LEADST"].ToString();
+                        bubblenoteInfo2.LegendFont = bblRows[0]["LGNDFNT"].ToString();
+                        bubblenoteInfo2.LegendTextWidth = bblRows[0]["LGNDTXTWD"].ToString();
+                        bubblenoteInfo2.LegendTextHeight = bblRows[0]["LGNDTXTHT"].ToString();
+                        bubblenoteInfo2.LegendColor = bblRows[0]["LGNDCL"].ToString();
+                        bubblenoteInfo2.LegendWeight = bblRows[0]["LGNDWT"].ToString();
+                        bubblenoteInfo2.LegendStyle = bblRows[0]["LGNDST"].ToString();
+                        bubblenoteInfo2.LegendDistance = bblRows[0]["LGNDDIST"].ToString();
+                        bubblenoteInfo2.LegendLines = bblRows[0]["LGNDMAXLN"].ToString();
+                        bubblenoteInfo2.LegendWidth = bblRows[0]["LGNDLNWD"].ToString();
+                        bubblenoteInfo2.MarginOffsetH = bblRows[0]["MGNOFFH"].ToString();
+                        bubblenoteInfo2.MarginOffsetV = bblRows[0]["MGNOFFV"].ToString();
+                        bubblenoteInfo2.ScaleX = bblRows[0]["SCALEX"].ToString();
+                        bubblenoteInfo2.ScaleY = bblRows[0]["SCALEY"].ToString();
+                        bubblenoteInfo2.LineSpacing = bblRows[0]["LGNDLNSPC"].ToString();
                         }
                     }
                 // A "txt" bubble always places legend text, so the box is checked and locked.
