@@ -44,15 +44,15 @@ namespace PlaceBubbleNote
                 {
                     if (discName == "ALL")
                     {
-                        Def_Par_Xml_Processor obj = new Def_Par_Xml_Processor();
+                        Def_Par_Xml_Processor defParProcessor = new Def_Par_Xml_Processor();
                         // Hashtable order is not defined, so the files are read in no fixed sequence.
-                        foreach (DictionaryEntry de in htDisciplineXML)
+                        foreach (DictionaryEntry entry in htDisciplineXML)
                         {
                             // A file that fails to read fails the whole run, whichever file is
                             // read after it.
-                            if (obj.ReadXMLWithXSDCheck(de.Value.ToString(), ref XsdCheck))
+                            if (defParProcessor.ReadXMLWithXSDCheck(entry.Value.ToString(), ref XsdCheck))
                             {
-                                obj.ReadNoteData();
+                                defParProcessor.ReadNoteData();
                             }
                             else
                             {
@@ -67,7 +67,7 @@ namespace PlaceBubbleNote
                         {
                             // The cross-file check runs once, over the notes gathered from every file
                             // that was read.
-                            Success = obj.ValidateXML("VALIDATE", discName.ToUpper(), ref FolderAccessError);
+                            Success = defParProcessor.ValidateXML("VALIDATE", discName.ToUpper(), ref FolderAccessError);
                         }
 
                         if (!Success)
@@ -82,12 +82,12 @@ namespace PlaceBubbleNote
                     }
                     else
                     {
-                        Def_Par_Xml_Processor obj = new Def_Par_Xml_Processor();
-                        if (Success = obj.ReadXMLWithXSDCheck(htDisciplineXML[discName].ToString(), ref XsdCheck))
+                        Def_Par_Xml_Processor defParProcessor = new Def_Par_Xml_Processor();
+                        if (Success = defParProcessor.ReadXMLWithXSDCheck(htDisciplineXML[discName].ToString(), ref XsdCheck))
                         {
-                            obj.ReadNoteData();
+                            defParProcessor.ReadNoteData();
 
-                            if (!obj.ValidateXML("VALIDATE", discName.ToUpper(), ref FolderAccessError))
+                            if (!defParProcessor.ValidateXML("VALIDATE", discName.ToUpper(), ref FolderAccessError))
                             {
                                 Success = false;
                                 if (XsdCheck && !FolderAccessError)
