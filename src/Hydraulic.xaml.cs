@@ -363,19 +363,19 @@ namespace PlaceBubbleNote
                 // Example: "A/B: Flow: Max" splits into "A/B", "Flow" and "Max".
                 words = choice.Split(strWordString, StringSplitOptions.None);
 
-                string noteTypeFilter = "";
+                string noteFilter = "";
                 // More than two pieces means the note text itself held ": "; the pieces are
                 // rejoined with ": " so the NOTE filter matches the stored text exactly.
                 if (words.Length > 2)
                 {
-                    noteTypeFilter = discFilter + " And " + this.noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + string.Join(": ", words, 1, words.Length - 1).Replace("'", "''") + "'";
+                    noteFilter = discFilter + " And " + this.noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + string.Join(": ", words, 1, words.Length - 1).Replace("'", "''") + "'";
                 }
                 else
                 {
-                    noteTypeFilter = discFilter + " And " + this.noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + words[1].Replace("'", "''") + "'";
+                    noteFilter = discFilter + " And " + this.noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + words[1].Replace("'", "''") + "'";
                 }
 
-                DataRow[] foundNoteTypeRow = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(noteTypeFilter);
+                DataRow[] foundNoteTypeRow = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(noteFilter);
                 string bubbleCode = "";
                 if (foundNoteTypeRow.Count() > 0)
                 {
