@@ -307,18 +307,18 @@ namespace PlaceBubbleNote
             // BUBBLE_CODE, and so the bubble styling, comes from whichever row is first in table
             // order.
             var drow_arr = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(myFilter);
-            var notetype = string.Empty;
+            var bubbleCode = string.Empty;
             if (drow_arr.Count() > 0)
             {
                 bubblenoteInfo5.LegendText = drow_arr[0]["NTYPE_LEGEND"].ToString();
-                notetype = drow_arr[0]["BUBBLE_CODE"].ToString();
+                bubbleCode = drow_arr[0]["BUBBLE_CODE"].ToString();
                 bubblenoteInfo5.NotePrepend = drow_arr[0]["NOTE_PREPEND"].ToString();
                 bubblenoteInfo5.Code1 = drow_arr[0]["NOTE_TOP_LINE"].ToString();
                 bubblenoteInfo5.Code2 = drow_arr[0]["NOTE_BOTTOM_LINE"].ToString();
 
                 // The bubble style is looked up by BUBBLE_CODE inside FDP. If nothing matches, the
                 // style fields keep the values they had before.
-                string filter = "DISC_CODE = 'FDP' And BUBBLE_CODE = '" + notetype.Replace("'", "''") + "'";
+                string filter = "DISC_CODE = 'FDP' And BUBBLE_CODE = '" + bubbleCode.Replace("'", "''") + "'";
                 var drow_arrF = NORVERIO_PLACEMENT.BBL_DATA.Select(filter);
                 if (drow_arrF.Count() > 0)
                 {
@@ -368,7 +368,7 @@ namespace PlaceBubbleNote
             // The "|" separators become newlines and the braces are removed. The spaces around
             // each "|" stay in the text.
             bubblenoteInfo5.Note_text = notenames.GetValue(0).ToString().Replace("|", "\n").Replace("{", "").Replace("}", "");
-            bubblenoteInfo5.BubbleCellname = notetype;
+            bubblenoteInfo5.BubbleCellname = bubbleCode;
 
             GetPlaceCell5.InstallNewInstance(bubblenoteInfo5, PlaceBubbleNote.Properties.Resources.cellib_FDplans);
             // The help link is taken from the first FDP row. Process.Start opens it with the
