@@ -371,12 +371,12 @@ namespace PlaceBubbleNote
                 cmbNote.Items.Clear();
                 cmbNote.SelectedIndex = 0;
                 // Extract all the notes that are only that note type selected
-                for (var iNoteType = 0; iNoteType < foundNotes.Length; iNoteType++)
+                for (var iNote = 0; iNote < foundNotes.Length; iNote++)
                 {
                     // This filter also contains discFilter and noteTypeFilter more than once
                     // through categoryFilter. The note text is quote-escaped in the same way as
                     // the other literals.
-                    var noteFilter = discFilter + " And " + noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + foundNotes.GetValue(iNoteType).ToString().Replace("'", "''") + "'";
+                    var noteFilter = discFilter + " And " + noteTypeFilter + " And " + categoryFilter + " And NOTE = '" + foundNotes.GetValue(iNote).ToString().Replace("'", "''") + "'";
                     DataRow[] foundNotesData = NORVERIO_PLACEMENT.NORVERIO_DATA.Select(noteFilter);
                     // Only the first matching row supplies the top and bottom codes. Duplicate
                     // note texts therefore show the codes of the first definition.
@@ -389,13 +389,13 @@ namespace PlaceBubbleNote
                             // The display text is "TOP: note" when there is no bottom line, for
                             // example "S1: White line". The note handler parses this format back,
                             // so both must change together.
-                            cmbNote.Items.Add(firstcode + ": " + foundNotes.GetValue(iNoteType));
+                            cmbNote.Items.Add(firstcode + ": " + foundNotes.GetValue(iNote));
                         }
                         else
                         {
                             // With a bottom line the display text is "TOP/BOTTOM: note", for
                             // example "S1/S2: White line".
-                            cmbNote.Items.Add(firstcode + "/" + secondcode + ": " + foundNotes.GetValue(iNoteType));
+                            cmbNote.Items.Add(firstcode + "/" + secondcode + ": " + foundNotes.GetValue(iNote));
                         }
                     }
                 }
