@@ -152,7 +152,6 @@ namespace PlaceBubbleNote
 			{
 				object objectNORVERIO = deserializerNORVERIO.Deserialize(tr);
 				NORVERIOXmlData3 = (NORVERIO_DEF)objectNORVERIO;
-				tr.Close();
 			}
 
 			// Create dataTable data.

@@ -33,7 +33,6 @@ namespace PlaceBubbleNote
                 {
                     object obj = serializer.Deserialize(reader);
                     NORVERIOXmlData = (NORVERIO_DEF)obj;
-                    reader.Close();
                 }
                 // Every successful read appends to ODOTDEFLIST. ValidateXML then checks each
                 // loaded definition, not only the latest one.
@@ -75,7 +74,6 @@ namespace PlaceBubbleNote
                     {
                         object obj = serializer.Deserialize(reader);
                         NORVERIOXmlData = (NORVERIO_DEF)obj;
-                        reader.Close();
                     }
                     ODOTDEFLIST.Add(NORVERIOXmlData);
                     return true;

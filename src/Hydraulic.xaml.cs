@@ -113,7 +113,6 @@ namespace PlaceBubbleNote
                 object obj = reader.Deserialize(tr);
 
                 NORVERIOXmlData7 = (NORVERIO_DEF)obj;
-                tr.Close();
             }
 
             // The shared tables are static and also used by the other bubble windows, so they are

@@ -116,7 +116,6 @@ namespace PlaceBubbleNote
             {
                 object obj = deserializer.Deserialize(reader);
                 NORVERIOXmlData1 = (NORVERIO_DEF)obj;
-                reader.Close();
             }
 
             // The shared tables are static and may hold rows from another discipline window;

@@ -131,7 +131,6 @@ namespace PlaceBubbleNote
                 object obj = ser.Deserialize(reader);
 
                 NORVERIOXmlData6 = (NORVERIO_DEF)obj;
-                reader.Close();
             }
             //initialize dataviews.
             NORVERIO_PLACEMENT.NORVERIO_DATA.Reset();

@@ -120,7 +120,6 @@ namespace PlaceBubbleNote
             {
                 object obj = serializer.Deserialize(reader);
                 NORVERIOXmlData4 = (NORVERIO_DEF)obj;
-                reader.Close();
             }
             COSelectedFlag = false;
             // Clearing all variables on load

@@ -119,7 +119,6 @@ namespace PlaceBubbleNote
             {
                 var obj = reader.Deserialize(file_reader);
                 NORVERIOXmlData5 = (NORVERIO_DEF)obj;
-                file_reader.Close();
             }
             // The shared tables are emptied and given their columns before any rows are added,
             // because the code below writes to columns by name.

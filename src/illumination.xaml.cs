@@ -158,7 +158,6 @@ namespace PlaceBubbleNote
             {
                 object obj = deserializer.Deserialize(tr);
                 NORVERIOXmlData2 = (NORVERIO_DEF)obj;
-                tr.Close();
             }
 
             // The tables are shared across disciplines and are emptied before loading. Reset on

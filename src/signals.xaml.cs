@@ -144,7 +144,6 @@ namespace PlaceBubbleNote
             {
                 object obj = reader.Deserialize(file);
                 NORVERIOXmlData = (NORVERIO_DEF)obj;
-                file.Close();
             }
 
             // Rows are cleared before the columns are created, so a second load does not add
