@@ -228,8 +228,6 @@ namespace PlaceBubbleNote
                 return false;
             }
 
-            Boolean flag;
-
             if (AppAddin.ComApp.IsCellLibraryAttached)
             {
                 // Every element placed for this row gets the current graphic group number, so they
@@ -401,7 +399,6 @@ namespace PlaceBubbleNote
                     AppAddin.ComApp.UpdateGraphicGroupNumber();
                 }
 
-                flag = true;
             }
 
             else
@@ -410,7 +407,7 @@ namespace PlaceBubbleNote
                 return false;
             }
 
-            return flag;
+            return true;
         }
 
         // Adds text to note and bubbles
