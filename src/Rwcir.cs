@@ -629,44 +629,44 @@ namespace PlaceBubbleNote
                         // branch relies on a line having been picked first.
                         if (element.ElementType == MSElementType.Line)
                         {
-                            DMatrix3d orientation1;
-                            selectedLine.GetOrientation(out orientation1);
-                            DVector3d vect = orientation1.RowX;
-                            if (vect.X < 0 && orientation1.RowY.Y < 0)
+                            DMatrix3d orientation;
+                            selectedLine.GetOrientation(out orientation);
+                            DVector3d vect = orientation.RowX;
+                            if (vect.X < 0 && orientation.RowY.Y < 0)
                             {
 
-                                rotMatrix.RowX.X = -orientation1.RowX.X;
-                                rotMatrix.RowX.Y = -orientation1.RowX.Y;
-                                rotMatrix.RowY.X = -orientation1.RowY.X;
-                                rotMatrix.RowY.Y = -orientation1.RowY.Y;
+                                rotMatrix.RowX.X = -orientation.RowX.X;
+                                rotMatrix.RowX.Y = -orientation.RowX.Y;
+                                rotMatrix.RowY.X = -orientation.RowY.X;
+                                rotMatrix.RowY.Y = -orientation.RowY.Y;
                             }
                             else
                             {
-                                rotMatrix.RowX.X = orientation1.RowX.X;
-                                rotMatrix.RowX.Y = orientation1.RowX.Y;
-                                rotMatrix.RowY.X = orientation1.RowY.X;
-                                rotMatrix.RowY.Y = orientation1.RowY.Y;
+                                rotMatrix.RowX.X = orientation.RowX.X;
+                                rotMatrix.RowX.Y = orientation.RowX.Y;
+                                rotMatrix.RowY.X = orientation.RowY.X;
+                                rotMatrix.RowY.Y = orientation.RowY.Y;
                             }
                         }
                         else if (element.ElementType == MSElementType.LineString)
                         {
-                            DMatrix3d orientation1;
-                            segmentFrmLinestrng.GetOrientation(out orientation1);
-                            DVector3d vect = orientation1.RowX;
-                            if (vect.X < 0 && orientation1.RowY.Y < 0)
+                            DMatrix3d orientation;
+                            segmentFrmLinestrng.GetOrientation(out orientation);
+                            DVector3d vect = orientation.RowX;
+                            if (vect.X < 0 && orientation.RowY.Y < 0)
                             {
 
-                                rotMatrix.RowX.X = -orientation1.RowX.X;
-                                rotMatrix.RowX.Y = -orientation1.RowX.Y;
-                                rotMatrix.RowY.X = -orientation1.RowY.X;
-                                rotMatrix.RowY.Y = -orientation1.RowY.Y;
+                                rotMatrix.RowX.X = -orientation.RowX.X;
+                                rotMatrix.RowX.Y = -orientation.RowX.Y;
+                                rotMatrix.RowY.X = -orientation.RowY.X;
+                                rotMatrix.RowY.Y = -orientation.RowY.Y;
                             }
                             else
                             {
-                                rotMatrix.RowX.X = orientation1.RowX.X;
-                                rotMatrix.RowX.Y = orientation1.RowX.Y;
-                                rotMatrix.RowY.X = orientation1.RowY.X;
-                                rotMatrix.RowY.Y = orientation1.RowY.Y;
+                                rotMatrix.RowX.X = orientation.RowX.X;
+                                rotMatrix.RowX.Y = orientation.RowX.Y;
+                                rotMatrix.RowY.X = orientation.RowY.X;
+                                rotMatrix.RowY.Y = orientation.RowY.Y;
                             }
                         }
                     }
@@ -775,44 +775,44 @@ namespace PlaceBubbleNote
                 {
                     if (element.ElementType == MSElementType.Line)
                     {
-                        DMatrix3d orientation1;
-                        selectedLine.GetOrientation(out orientation1);
-                        DVector3d vect = orientation1.RowX;
-                        if (vect.X < 0 && orientation1.RowY.Y < 0)
+                        DMatrix3d orientation;
+                        selectedLine.GetOrientation(out orientation);
+                        DVector3d vect = orientation.RowX;
+                        if (vect.X < 0 && orientation.RowY.Y < 0)
                         {
 
-                            rotMatrix.RowX.X = -orientation1.RowX.X;
-                            rotMatrix.RowX.Y = -orientation1.RowX.Y;
-                            rotMatrix.RowY.X = -orientation1.RowY.X;
-                            rotMatrix.RowY.Y = -orientation1.RowY.Y;
+                            rotMatrix.RowX.X = -orientation.RowX.X;
+                            rotMatrix.RowX.Y = -orientation.RowX.Y;
+                            rotMatrix.RowY.X = -orientation.RowY.X;
+                            rotMatrix.RowY.Y = -orientation.RowY.Y;
                         }
                         else
                         {
-                            rotMatrix.RowX.X = orientation1.RowX.X;
-                            rotMatrix.RowX.Y = orientation1.RowX.Y;
-                            rotMatrix.RowY.X = orientation1.RowY.X;
-                            rotMatrix.RowY.Y = orientation1.RowY.Y;
+                            rotMatrix.RowX.X = orientation.RowX.X;
+                            rotMatrix.RowX.Y = orientation.RowX.Y;
+                            rotMatrix.RowY.X = orientation.RowY.X;
+                            rotMatrix.RowY.Y = orientation.RowY.Y;
                         }
                     }
                     else if (element.ElementType == MSElementType.LineString)
                     {
-                        DMatrix3d orientation1;
-                        segmentFrmLinestrng.GetOrientation(out orientation1);
-                        DVector3d vect = orientation1.RowX;
-                        if (vect.X < 0 && orientation1.RowY.Y < 0)
+                        DMatrix3d orientation;
+                        segmentFrmLinestrng.GetOrientation(out orientation);
+                        DVector3d vect = orientation.RowX;
+                        if (vect.X < 0 && orientation.RowY.Y < 0)
                         {
 
-                            rotMatrix.RowX.X = -orientation1.RowX.X;
-                            rotMatrix.RowX.Y = -orientation1.RowX.Y;
-                            rotMatrix.RowY.X = -orientation1.RowY.X;
-                            rotMatrix.RowY.Y = -orientation1.RowY.Y;
+                            rotMatrix.RowX.X = -orientation.RowX.X;
+                            rotMatrix.RowX.Y = -orientation.RowX.Y;
+                            rotMatrix.RowY.X = -orientation.RowY.X;
+                            rotMatrix.RowY.Y = -orientation.RowY.Y;
                         }
                         else
                         {
-                            rotMatrix.RowX.X = orientation1.RowX.X;
-                            rotMatrix.RowX.Y = orientation1.RowX.Y;
-                            rotMatrix.RowY.X = orientation1.RowY.X;
-                            rotMatrix.RowY.Y = orientation1.RowY.Y;
+                            rotMatrix.RowX.X = orientation.RowX.X;
+                            rotMatrix.RowX.Y = orientation.RowX.Y;
+                            rotMatrix.RowY.X = orientation.RowY.X;
+                            rotMatrix.RowY.Y = orientation.RowY.Y;
                         }
                     }
                 }
