@@ -328,7 +328,6 @@ namespace PlaceBubbleNote
                         // Runs only on the path that writes the report. An early return for a cell
                         // library error skips it.
                         ODOTDEFLIST.Clear();
-                        ODOTDEFLIST = new List<NORVERIO_DEF>();//Memory release for the next time
                     }
                 }
                 else
