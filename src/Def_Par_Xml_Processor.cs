@@ -371,9 +371,8 @@ namespace PlaceBubbleNote
 
         private void NORVERIOValidationEvent(object sender, ValidationEventArgs e,ref bool retFlag)
         {
-            XmlSeverityType type = e.Severity;
             // Only errors show a message and fail the check; warnings pass.
-            if (type == XmlSeverityType.Error)
+            if (e.Severity == XmlSeverityType.Error)
             {
                 MessageBox.Show("Schema Validation Error: " + e.Message);
                 retFlag = false;
