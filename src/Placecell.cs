@@ -448,7 +448,7 @@ namespace PlaceBubbleNote
                 cellscale.Y = scaledPoint.Y;
                 cellscale.Z = scaledPoint.Z;
 
-                 double angle = AppAddin.ComApp.ActiveSettings.Angle;
+                double angle = AppAddin.ComApp.ActiveSettings.Angle;
 
                 // The cell and text rotate about Z (axis 2) by the active angle.
                 Matrix3d viewRotation = AppAddin.ComApp.Matrix3dFromAxisAndRotationAngle(2, angle);
@@ -754,7 +754,6 @@ namespace PlaceBubbleNote
         public CellElement EditCellText(CellElement HexCell)
         {
             int depth = 0;
-
 
 
             while (HexCell.MoveToNextElement(true, ref depth))
