@@ -313,7 +313,7 @@ namespace PlaceBubbleNote
             // Remove the duplicates, and extract the categories.
 
             string selectedItem = cmbNoteType.SelectedItem as string;
-            bool flag = false;
+            bool restoreListSelection = false;
             if (selectedItem != null)
             {
                 // Single quotes are doubled because DataTable.Select string literals are quoted
@@ -341,11 +341,11 @@ namespace PlaceBubbleNote
                     if (CatLastSelValue == (string)foundCategories.GetValue(iCategory))
                     {
                         GlobalCatSelectionIndex = iCategory;
-                        flag = true;
+                        restoreListSelection = true;
                     }
                 }
 
-                if (flag == true)
+                if (restoreListSelection)
                 {
                     cmbCategory.SelectedIndex = GlobalCatSelectionIndex;
                 }
