@@ -333,12 +333,12 @@ namespace PlaceBubbleNote
             // with no item selected.
             cmbCategory.Items.Clear();
             cmbCategory.SelectedIndex = 0;
-            for (int item = 0; item < CategoryType.Length; item++)
+            for (int iCategory = 0; iCategory < CategoryType.Length; iCategory++)
             {
-                cmbCategory.Items.Add(CategoryType.GetValue(item));
-                if (CatLastSelValue == (string)CategoryType.GetValue(item))
+                cmbCategory.Items.Add(CategoryType.GetValue(iCategory));
+                if (CatLastSelValue == (string)CategoryType.GetValue(iCategory))
                 {
-                   GlobalCatSelectionIndex = item;
+                   GlobalCatSelectionIndex = iCategory;
                    GlobalCatSelSet = true;
                 }
             }    
